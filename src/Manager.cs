@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class Manager : Base, IManager
+{
+	void Start ()
+	{
+
+	}
+
+	void Update ()
+	{
+
+	}
+}

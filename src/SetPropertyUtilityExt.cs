@@ -1,0 +1,36 @@
+using UnityEngine;
+
+/// <summary>
+/// Each setter assigns only on change and returns whether it did.
+/// </summary>
+internal static class SetPropertyUtilityExt
+{
+    public static bool SetColor(ref Color currentValue, Color newValue)
+    {
+        // Channels are compared exactly, so any nonzero difference counts as a change.
+        if (currentValue.r == newValue.r && currentValue.g == newValue.g && currentValue.b == newValue.b && currentValue.a == newValue.a)
+            return false;
+
+        currentValue = newValue;
+        return true;
+    }
+
+    public static bool SetStruct<T>(ref T currentValue, T newValue) where T : struct
+    {
+        if (currentValue.Equals(newValue))
+            return false;
+
+        currentValue = newValue;
+        return true;
+    }
+
+    public static bool SetClass<T>(ref T currentValue, T newValue) where T : class
+    {
+        // Two nulls count as equal; otherwise equality is decided by currentValue's Equals.
+        if ((currentValue == null && newValue == null) || (currentValue != null && currentValue.Equals(newValue)))
+            return false;
+
+        currentValue = newValue;
+        return true;
+    }
+}

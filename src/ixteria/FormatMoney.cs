@@ -1,0 +1,29 @@
+using System;
+
+namespace ixteria
+{
+    public class FormatMoney
+    {
+        public FormatMoney()
+        {
+        }
+
+        public static string convert(object input)
+        {
+            // N0 groups digits by the current culture with no decimals, e.g. 1234567 gives
+            // "1,234,567". The input must convert to Int32.
+            string text = string.Format("{0:N0}", Convert.ToInt32(input));
+            return text;
+        }
+        public static int recover(string input)
+        {
+            // Only commas are stripped, so recover reverses convert only where the group separator
+            // is a comma.
+            input = input.Replace(",", string.Empty);
+            int r = int.Parse(input);
+
+            return r;
+        }
+    }
+
+}
