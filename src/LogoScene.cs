@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-using AppFacade;
 using LuaFramework;
 
 public class LogoScene : MonoBehaviour {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using AppFacade;
 using LuaFramework;
 
 using LuaInterface;
@@ -27,7 +26,7 @@ public class TextBinder : MonoBehaviour
 
             if (luaManager == null)
             {
-                luaManager = AppFacade.AppFacade.Instance.GetManager<LuaManager>("LuaManager");
+                luaManager = AppFacade.Instance.GetManager<LuaManager>("LuaManager");
             }
 
 			if (luaStringBinder == null)

@@ -444,7 +444,7 @@ public class TripleGame
                 Sequence seq1 = DOTween.Sequence();
                 seq1.SetDelay(waitEli).OnComplete(() =>
                 {
-                    Logic.Instance.EliminateEnd();
+                    Logic.Instance.EliminateEnd(false);
                 });
             }
         });

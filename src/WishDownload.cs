@@ -84,7 +84,7 @@ public class WishDownload : MonoBehaviour {
 
     public void DoanloadClick ()
     {
-        string url = @"http://downloads.example/update/version/patch/windows/v0.0.9/StreamingAssets.zip";
+        string url = AppConst.DownloadUrl;
         Debug.Log("DoanloadClick path="+Application.streamingAssetsPath);
         DownloadStart(url, "streamAssets", Util.DataPath, Util.DataPath,".zxt",".zip");
     }

@@ -271,7 +271,7 @@ namespace LuaFramework {
             GameObject msgGmObj = GameObject.Find("launch/progress/msg");
             Text msgText=msgGmObj.GetComponent<Text>();
             msgText.text="Check new version...";
-            string url = string.Format("{0}&version={1}&platform={2}&channel={3}", "http://203.0.113.10/gm/index.php?p=front&c=Link&act=version", AppConst.version, GetPlatform(), AppConst.channel);
+            string url = string.Format("{0}&version={1}&platform={2}&channel={3}", AppConst.GmUrl, AppConst.version, GetPlatform(), AppConst.channel);
             WWW www = new WWW(url);
             yield return new WaitForEndOfFrame();
 
@@ -327,7 +327,7 @@ namespace LuaFramework {
             launcher.LogDetail("版本检测 ...", true);
 			
             string tUrl = string.Format("{0}/patch/{1}/{2}/v{3}/version.manifest",
-                "http://patch-cdn.example/update/version", GetPlatform(), AppConst.channel, AppConst.version);
+                AppConst.PatchUrl, GetPlatform(), AppConst.channel, AppConst.version);
 
             WWW www = new WWW(tUrl);
             yield return www;
@@ -375,7 +375,7 @@ namespace LuaFramework {
             curVersionFlag = true;
             string patchFile = string.Format("{0}-{1}.zip", prevVersion, currVersion);
             string patchUrl = string.Format("{0}/patch/{1}/{2}/v{3}/{4}",
-                "http://patch-cdn.example/update/version", GetPlatform(), AppConst.channel, AppConst.version, patchFile);
+                AppConst.PatchUrl, GetPlatform(), AppConst.channel, AppConst.version, patchFile);
 
             launcher.LogDetail ("下载补丁文件 ...", true);
             
@@ -572,7 +572,7 @@ namespace LuaFramework {
             if(cb != null) {
                 cb();
             }
-            LuaManager luamng = AppFacade.Instance.GetManager<LuaManager>(string.Empty);
+            LuaManager luamng = AppFacade.Instance.GetManager<LuaManager>("LuaManager");
             LuaFunction fun = luamng.CallFunction("loadfile", "init")[0] as LuaFunction;
             fun.Call(Util.DataPath, logPath, varPath);  //脚本执行入口
             isComBase = true;

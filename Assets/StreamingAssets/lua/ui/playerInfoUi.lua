@@ -1,0 +1,21 @@
+-- Player info: stamina, gold and diamonds, kept in the registry's player table.
+local registry = require("wrap.registry")
+
+local M = {}
+
+function M.addStamina(num)
+	local player = registry.player
+	player.stamina = math.max(0, player.stamina + num)
+end
+
+function M.addGold(num)
+	local player = registry.player
+	player.gold = player.gold + num
+end
+
+function M.addDiamond(num)
+	local player = registry.player
+	player.diamond = player.diamond + num
+end
+
+return M

@@ -1,0 +1,5 @@
+/// <summary>
+/// 管理器接口
+/// </summary>
+public interface IManager {
+}

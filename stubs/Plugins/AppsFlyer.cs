@@ -1,0 +1,20 @@
+// Stand-in for AppsFlyer (AppsFlyer Unity plugin, old API): records and prints each call; nothing is tracked.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class AppsFlyer
+{
+	public static List<string> calls = new List<string>();
+
+	static void Record(string call)
+	{
+		calls.Add(call);
+		Debug.Log("[AppsFlyer] " + call);
+	}
+
+	public static void setIsDebug(bool isDebug) { Record("setIsDebug(" + isDebug + ")"); }
+	public static void init(string devKey) { Record("init(" + devKey + ")"); }
+	public static void setAppID(string appleAppId) { Record("setAppID(" + appleAppId + ")"); }
+	public static void loadConversionData(string callbackObject) { Record("loadConversionData(" + callbackObject + ")"); }
+	public static void trackAppLaunch() { Record("trackAppLaunch()"); }
+}
