@@ -1,6 +1,7 @@
 // The start: does what Unity and the launch scene would do for the game's scripts, on the stand-ins.
 // Serves example/server as the patch CDN and version server, builds the launch scene, runs frames until
 // the Lua entry has run, then loads the triple game and turns typed commands into pointer input.
+// The data folder stays between runs (a second start skips extraction); `-- --clean` starts from none.
 using System;
 using System.IO;
 using System.Threading;
@@ -14,7 +15,7 @@ public static class Program
 	{
 		string baseDir = AppContext.BaseDirectory;
 		string data = Path.Combine(Path.GetTempPath(), "triple-example");
-		if (Directory.Exists(data))
+		if (Array.IndexOf(args, "--clean") >= 0 && Directory.Exists(data))
 			Directory.Delete(data, true);
 		Application.persistentDataPath = Path.Combine(data, "persistent");
 		Application.temporaryCachePath = Path.Combine(data, "cache");
@@ -28,12 +29,17 @@ public static class Program
 			LuaManager.extraSearchPaths.Add(Path.Combine(baseDir, "GameServer", "lua"));
 
 			LaunchScene.Build();
-			if (!Frames(() => Directory.Exists(Util.DataPath + "var"), 30))
+			string initLog = Util.DataPath + "log/init.log";
+			if (File.Exists(initLog))
+				File.Delete(initLog);
+			if (!Frames(() => File.Exists(initLog), 30))
 			{
 				Console.WriteLine("the launcher did not reach the Lua entry");
 				return 1;
 			}
 			Console.WriteLine("launch done");
+			TripleScene.Load();
+			Frames(() => false, 1);
 		}
 		return 0;
 	}

@@ -948,6 +948,10 @@ public class Logic : MonoBehaviour {
         });
     }
 
+    private void Update() {
+        InputFrame();
+    }
+
     /// <summary>
     /// In stage mode, stamina is re-read from the Lua player table whenever it reaches zero.
     /// Stamina that has been refilled outside this class is picked up before input is processed.
