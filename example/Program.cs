@@ -1,6 +1,7 @@
 // The start: does what Unity and the launch scene would do for the game's scripts, on the stand-ins.
-// Serves example/server as the patch CDN and version server, builds the launch scene, runs frames until
-// the Lua entry has run, then loads the triple game and turns typed commands into pointer input.
+// Serves example/server (plus SamplePatch's 1.0.0-1.0.1.zip) as the patch CDN and version server, builds
+// the launch scene, runs frames until the Lua entry has run, then loads the triple game and turns typed
+// commands into pointer input.
 // The data folder stays between runs (a second start skips extraction); `-- --clean` starts from none.
 using System;
 using System.IO;
@@ -21,6 +22,7 @@ public static class Program
 		Application.temporaryCachePath = Path.Combine(data, "cache");
 		Directory.CreateDirectory(Application.temporaryCachePath);
 
+		SamplePatch.Write(Path.Combine(baseDir, "server/update/version/patch/android/official/v1.0"), Util.AppContentPath() + "StreamingAssets.zip");
 		using (StaticServer server = new StaticServer(Path.Combine(baseDir, "server")))
 		{
 			AppConst.PatchUrl = server.Url + "/update/version";
@@ -28,18 +30,24 @@ public static class Program
 			AppConst.DownloadUrl = server.Url + "/StreamingAssets.zip";
 			LuaManager.extraSearchPaths.Add(Path.Combine(baseDir, "GameServer", "lua"));
 
-			LaunchScene.Build();
+			LaunchController launcher = LaunchScene.Build();
 			string initLog = Util.DataPath + "log/init.log";
 			if (File.Exists(initLog))
 				File.Delete(initLog);
-			if (!Frames(() => File.Exists(initLog), 30))
+			string shown = null;
+			if (!Frames(() =>
+			{
+				if (launcher.progMsg.text != shown)
+					Console.WriteLine("[progress] " + (shown = launcher.progMsg.text));
+				return File.Exists(initLog);
+			}, 30))
 			{
 				Console.WriteLine("the launcher did not reach the Lua entry");
 				return 1;
 			}
 			Console.WriteLine("launch done");
 			TripleScene.Load();
-			Frames(() => false, 1);
+			Commands.Run(Console.In, args);
 		}
 		return 0;
 	}

@@ -2672,8 +2672,8 @@ public class Logic : MonoBehaviour {
     }
 
     /// <summary>
-    /// Passing null stores an empty slot rather than removing the key. PrintBlockTypeMatrix relies
-    /// on the key still being there. An ID below 11 can only come from a position off the board, so
+    /// Passing null stores an empty slot rather than removing the key.
+    /// An ID below 11 can only come from a position off the board, so
     /// it is logged as an error but still written.
     /// </summary>
     public void SetBlockSheet(int id, Block block) {
@@ -2703,11 +2703,11 @@ public class Logic : MonoBehaviour {
         matrixInfo += "\n";
         for (int y = 8; y >= 0; y--) {
             for (int x = 0; x < _columnMax; x++) {
-                BlockType type = _blockTypeMatrix [y, x];
                 SpecialBlockType speType = SpecialBlockType.SBT_NORMAL;
-                // This key is CalculateBlockID written with 0-based loop indices. It needs every
-                // key from 11 to 89 to be present in _blocksSheet.
-                Block block = _blocksSheet [y + 1 + (x + 1) * 10];
+                // The board is the current game's (_curGame): Logic's own matrix and sheet are not
+                // kept up to date by TripleGame.
+                Block block = GetBlockWithPos (x + 1, y + 1);
+                BlockType type = block != null ? block.blockType : BlockType.BT_EMPTY;
                 if(block != null){
                     speType = block.specialType;
                 }
@@ -3568,12 +3568,10 @@ public class Logic : MonoBehaviour {
                 seeds.Add (Convert.ToInt32 (gameBoard [i]));
             }
             
-            // A running tutorial supplies its own board, so the saved one is not applied.
+            // A running tutorial then replaces the board with its own.
+            _normalGame.StartGame(seeds, this.transform);
             if(_newbieGuide.CheckGuide ()){
                 _newbieGuide.StartGuide();
-            }
-            else{
-                _normalGame.StartGame(seeds, this.transform);
             }
             
             

@@ -11,6 +11,5 @@ public static class LuaBinder
 		LuaFramework_GameManagerWrap.Register(L);
 		LuaFramework_LuaBehaviourWrap.Register(L);
 		CallLuaUtilWrap.Register(L);
-		CallLuaUtilWrap.Register(L);
 	}
 }

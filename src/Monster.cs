@@ -5,8 +5,8 @@ using DG.Tweening;
 /// 关卡怪物: added to the monster model (prefabs/guai1/<model>) at run time. Its health is the
 /// config's score (score_limit); everything the player scores while it stands hurts it, start
 /// being what it had already taken when the game resumed. EliminateToAttack runs after each step:
-/// the blood bar follows, and at zero the monster drops its chests (box_count opens), is removed
-/// and the next one is created.
+/// the blood bar follows, and at zero the monster adds its boxNum to the monster count, drops its
+/// chest (count opens), is removed and the next one is created.
 /// </summary>
 public class Monster : MonoBehaviour {
 
@@ -81,7 +81,7 @@ public class Monster : MonoBehaviour {
 		// The chest drops once the step that killed the monster has been reported, so it is the
 		// only chest check running.
 		DOTween.Sequence().SetDelay(0f).OnComplete(() => {
-			logic.AddMonsterBoxNum(config.count, position);
+			logic.AddMonsterBoxNum(config.boxNum, position);
 			logic.CreateMonsterBox(config.boxModel, config.count);
 		});
 	}

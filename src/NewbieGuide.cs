@@ -10,8 +10,8 @@ using LuaFramework;
 /// board = {...} }. board holds 72 cells (type * 10000 + specialType * 100, row-major from the
 /// bottom left) that replace the board when the step starts, then the scripted refill colours
 /// (type * 10000) in the order they drop; a board of fewer than 72 cells is only refills. The
-/// player's progress is player.guide_step (steps done) in wrap.registry. With no rows, or every
-/// step done, CheckGuide is false and the game runs normally.
+/// player's progress is player.guide_step (steps done) in wrap.registry, which keeps it between
+/// starts. With no rows, or every step done, CheckGuide is false and the game runs normally.
 /// </summary>
 public class NewbieGuide {
 
@@ -111,8 +111,8 @@ public class NewbieGuide {
 	}
 
 	/// <summary>
-	/// The step is done: progress is saved in the player table, and the next step starts (or the
-	/// guide ends after the last).
+	/// The step is done: progress goes into the player table and the registry saves it, and the
+	/// next step starts (or the guide ends after the last).
 	/// </summary>
 	public void NextStep() {
 		if (!_running) {
@@ -120,10 +120,9 @@ public class NewbieGuide {
 		}
 		StopHint();
 		_step++;
-		LuaTable player = GetPlayer();
-		if (player != null) {
-			player["guide_step"] = _step;
-		}
+		LuaTable registry = Require("wrap.registry");
+		(registry["player"] as LuaTable)["guide_step"] = _step;
+		(registry["SaveGuideStep"] as LuaFunction).Call();
 		_running = false;
 		if (_step < _steps.Count) {
 			StartGuide();

@@ -40,7 +40,7 @@ public class openSrc : MonoBehaviour {
         s.AppendInterval(1.8f);
         s.AppendCallback(() => {
             LuaFramework.LuaManager luaMgrs = AppFacade.Instance.GetManager<LuaFramework.LuaManager>("LuaManager");
-            LuaInterface.LuaTable pkg_AniToGame = luaMgrs.CallFunction("require", "ui.playerInfoUI")[0] as LuaInterface.LuaTable;
+            LuaInterface.LuaTable pkg_AniToGame = luaMgrs.CallFunction("require", "ui.playerInfoUi")[0] as LuaInterface.LuaTable;
             LuaInterface.LuaFunction desc_func_AniToGame = pkg_AniToGame["AniToGame"] as LuaInterface.LuaFunction;
             desc_func_AniToGame.Call();
         });

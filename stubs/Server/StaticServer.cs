@@ -1,7 +1,9 @@
 // Stand-in for the game's patch CDN, version-check (GM) server and download host: serves the files of a
 // folder over HTTP on 127.0.0.1 (GET and HEAD, Range requests; the query string is ignored, so
-// /gm/index.php?p=front&... answers with the file <root>/gm/index.php).
+// /gm/index.php?p=front&... answers with the file <root>/gm/index.php). POST bodies (the error report)
+// are kept in `posts` and answered 200.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -16,6 +18,7 @@ namespace Server
 		readonly string root;
 		int requestCount;
 
+		public readonly List<string> posts = new List<string>();
 		public string Url { get; }
 		public int RequestCount => Volatile.Read(ref requestCount);
 		public int DelayMs { get; set; }
@@ -56,7 +59,12 @@ namespace Server
 			{
 				if (DelayMs > 0) await Task.Delay(DelayMs);
 				string path = Path.GetFullPath(Path.Combine(root, Uri.UnescapeDataString(request.Url.AbsolutePath).TrimStart('/')));
-				if (request.HttpMethod != "GET" && request.HttpMethod != "HEAD")
+				if (request.HttpMethod == "POST")
+				{
+					string body = await new StreamReader(request.InputStream).ReadToEndAsync();
+					lock (posts) posts.Add(body);
+				}
+				else if (request.HttpMethod != "GET" && request.HttpMethod != "HEAD")
 					response.StatusCode = 405;
 				else if (!path.StartsWith(root, StringComparison.Ordinal) || !File.Exists(path))
 					response.StatusCode = 404;

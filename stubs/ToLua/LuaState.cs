@@ -665,7 +665,7 @@ return T
 			ParameterInfo[] ps = invoke.GetParameters();
 			object[] args = new object[ps.Length];
 			for (int i = 0; i < ps.Length; i++) {
-				args[i] = ToLua.ChangeType(ToLua.ToObject(L, i + 2), ps[i].ParameterType);
+				args[i] = ToLua.ChangeType(ToLua.ToAny(L, i + 2), ps[i].ParameterType);
 			}
 			object r;
 			try {
@@ -701,7 +701,7 @@ return T
 			IList list = (IList)ToLua.ToObject(L, 1);
 			Type t = list.GetType();
 			Type element = t.IsArray ? t.GetElementType() : (t.IsGenericType ? t.GetGenericArguments()[0] : typeof(object));
-			list[(int)LuaDLL.luaL_checknumber(L, 2) - 1] = ToLua.ChangeType(ToLua.ToObject(L, 3), element);
+			list[(int)LuaDLL.luaL_checknumber(L, 2) - 1] = ToLua.ChangeType(ToLua.ToAny(L, 3), element);
 			return 0;
 		}
 

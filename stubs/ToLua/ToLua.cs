@@ -144,10 +144,18 @@ namespace LuaInterface
 
 		public static LuaFunction ToLuaFunction(IntPtr L, int stackPos)
 		{
-			return LuaState.Api(L).Type(stackPos) == LuaType.Function ? (LuaFunction)ToObject(L, stackPos) : null;
+			return LuaState.Api(L).Type(stackPos) == LuaType.Function ? (LuaFunction)ToAny(L, stackPos) : null;
 		}
 
+		// The C# object behind a userdata; null for nil and any other Lua value (a wrap reading its
+		// self from a class table sees nil).
 		public static object ToObject(IntPtr L, int stackPos)
+		{
+			return LuaState.Api(L).Type(stackPos) == LuaType.UserData ? ToAny(L, stackPos) : null;
+		}
+
+		// Any Lua value as C# sees it (see the header).
+		internal static object ToAny(IntPtr L, int stackPos)
 		{
 			return LuaState.Get(L).ToAny(LuaState.Api(L), stackPos);
 		}
@@ -195,7 +203,7 @@ namespace LuaInterface
 			if (lt != type) {
 				throw TypeError(L, stackPos, name);
 			}
-			return ToObject(L, stackPos);
+			return ToAny(L, stackPos);
 		}
 	}
 }

@@ -1,5 +1,6 @@
 -- Player info: stamina, gold and diamonds, kept in the registry's player table.
 local registry = require("wrap.registry")
+local log = require("core.log")
 
 local M = {}
 
@@ -16,6 +17,11 @@ end
 function M.addDiamond(num)
 	local player = registry.player
 	player.diamond = player.diamond + num
+end
+
+-- The opening animation is over (openSrc.OpenOver): the player info panel hands over to the game.
+function M.AniToGame()
+	log.debug("AniToGame")
 end
 
 return M

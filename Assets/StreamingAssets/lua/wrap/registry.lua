@@ -16,4 +16,20 @@ M.player = {
 	guide_step = 0,     -- newbie guide steps done (tmpl.newbie)
 }
 
+-- The guide's progress is kept in the var folder (VAR_PATH, from init), so a finished guide does not
+-- come back on the next start.
+local guideFile = VAR_PATH .. "/guide_step"
+
+local f = io.open(guideFile)
+if f then
+	M.player.guide_step = tonumber(f:read("a")) or 0
+	f:close()
+end
+
+function M.SaveGuideStep()
+	local out = io.open(guideFile, "w")
+	out:write(tostring(M.player.guide_step))
+	out:close()
+end
+
 return M
