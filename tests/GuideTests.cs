@@ -6,6 +6,7 @@ using UnityEngine;
 using LuaInterface;
 using LuaFramework;
 using Xunit;
+using static Host;
 
 /// <summary>
 /// The newbie guide (tmpl.newbie) from the start with a new player: its boards, guided swaps and
@@ -13,15 +14,10 @@ using Xunit;
 /// </summary>
 public class GuideTests
 {
-	static object[] Lua(string chunk) =>
-		((LuaFunction)AppFacade.Instance.GetManager<LuaManager>("LuaManager").CallFunction("load", chunk)[0]).Call();
-
-	static int Num(string expr) => Convert.ToInt32(Lua("return " + expr)[0]);
-
 	static Logic Start(string setup = "")
 	{
 		LaunchScene.Build();
-		Assert.True(Host.Frames(() => File.Exists(Util.DataPath + "log/init.log")));
+		Assert.True(Frames(InitRan));
 		Lua(setup);
 		Logic logic = TripleScene.Load();
 		Engine.Step();

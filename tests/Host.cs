@@ -3,6 +3,7 @@ using System.IO;
 using System.Threading;
 using UnityEngine;
 using LuaFramework;
+using LuaInterface;
 using Server;
 using Xunit;
 
@@ -58,6 +59,24 @@ public class Host : IDisposable
 	/// <summary>Serves the version list that says the shipped data is current.</summary>
 	public void PublishVersions(params string[] versions) =>
 		Publish("update/version/patch/android/official/v1.0/version.manifest", string.Join("\n", versions) + "\n");
+
+	/// <summary>True once the Lua entry script has run (init.lua writes its log line).</summary>
+	public static bool InitRan() => File.Exists(Util.DataPath + "log/init.log");
+
+	/// <summary>Serves the shipped version as current, builds the launch scene and runs until the Lua entry has run.</summary>
+	public LaunchController Launch()
+	{
+		PublishVersions("1.0.0");
+		LaunchController launcher = LaunchScene.Build();
+		Assert.True(Frames(InitRan));
+		return launcher;
+	}
+
+	/// <summary>Runs a Lua chunk in the game's Lua state with the given arguments; returns what it returns.</summary>
+	public static object[] Lua(string chunk, params object[] args) =>
+		((LuaFunction)AppFacade.Instance.GetManager<LuaManager>("LuaManager").CallFunction("load", chunk)[0]).Call(args);
+
+	public static int Num(string expr) => Convert.ToInt32(Lua("return " + expr)[0]);
 
 	/// <summary>Steps frames, pausing a little so the local server's answers arrive, until done.</summary>
 	public static bool Frames(Func<bool> done, float seconds = 20) => Program.Frames(done, seconds);

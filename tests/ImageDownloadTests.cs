@@ -108,8 +108,8 @@ public class ImageDownloadTests
 			CircleImage icon2 = Row(images.listParent.transform, "row2");
 			images.SetAsyncImage(blank, "row1");
 			images.SetAsyncImage(missing, "row2");
+			Assert.True(Host.Frames(() => host.Server.RequestCount == 2));
 			Assert.False(Host.Frames(() => icon.sprite.name != "role_icon_01" || icon2.sprite.name != "role_icon_01", 1));
-			Assert.Equal(2, host.Server.RequestCount);
 			Assert.Equal("role_icon_01", icon.sprite.name);
 			Assert.Equal("role_icon_01", icon2.sprite.name);
 			Assert.Empty(Directory.GetFiles(Application.persistentDataPath + "/ImageCache/"));

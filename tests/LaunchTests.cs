@@ -2,11 +2,10 @@ using System.IO;
 using UnityEngine;
 using LuaFramework;
 using Xunit;
+using static Host;
 
 public class LaunchTests
 {
-	static bool InitRan() => File.Exists(Util.DataPath + "log/init.log");
-
 	[Fact]
 	public void FirstStartExtractsThePackageAndRunsTheLuaEntry()
 	{

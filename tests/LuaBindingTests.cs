@@ -7,15 +7,14 @@ using DG.Tweening;
 using LuaFramework;
 using LuaInterface;
 using Xunit;
+using static Host;
 
 public class LuaBindingTests
 {
 	static LuaManager Lua => AppFacade.Instance.GetManager<LuaManager>("LuaManager");
 	static GameManager Gm => AppFacade.Instance.GetManager<GameManager>("GameManager");
-	static bool InitRan() => File.Exists(Util.DataPath + "log/init.log");
 
-	/// <summary>Runs a Lua chunk with args pushed from C#; returns what it returns.</summary>
-	static object[] Run(string chunk, params object[] args) => ((LuaFunction)Lua.CallFunction("load", chunk)[0]).Call(args);
+	static object[] Run(string chunk, params object[] args) => Host.Lua(chunk, args);
 
 	/// <summary>The lines Lua printed since the last call (print is captured into a table).</summary>
 	static string Seen() => (string)Run("local s = table.concat(seen, '\\n') seen = {} return s")[0];
@@ -25,9 +24,7 @@ public class LuaBindingTests
 	static Host Launch()
 	{
 		Host host = new Host();
-		host.PublishVersions("1.0.0");
-		launcher = LaunchScene.Build();
-		Assert.True(Host.Frames(InitRan));
+		launcher = host.Launch();
 		Run("seen = {} print = function(s) seen[#seen + 1] = s end");
 		return host;
 	}

@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using LuaInterface;
 using LuaFramework;
 using Xunit;
+using static Host;
 
 /// <summary>
 /// Monsters and chests in the stage game, from the start with the guide done. The tests set the
@@ -12,16 +13,9 @@ using Xunit;
 /// </summary>
 public class MonsterTests
 {
-	static object[] Lua(string chunk) =>
-		((LuaFunction)AppFacade.Instance.GetManager<LuaManager>("LuaManager").CallFunction("load", chunk)[0]).Call();
-
-	static int Num(string expr) => Convert.ToInt32(Lua("return " + expr)[0]);
-
 	static void Launch(Host host)
 	{
-		host.PublishVersions("1.0.0");
-		LaunchScene.Build();
-		Assert.True(Host.Frames(() => File.Exists(Util.DataPath + "log/init.log")));
+		host.Launch();
 		Lua("require('wrap.registry').player.guide_step = 1000");
 	}
 

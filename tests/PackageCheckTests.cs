@@ -4,17 +4,15 @@ using UnityEngine.UI;
 using LuaFramework;
 using LuaInterface;
 using Xunit;
+using static Host;
 
 public class PackageCheckTests
 {
 	const string Answer = "gm/index.php";
-	static bool InitRan() => File.Exists(Util.DataPath + "log/init.log");
 
 	static LaunchController Launch(Host host)
 	{
-		host.PublishVersions("1.0.0");
-		LaunchController launcher = LaunchScene.Build();
-		Assert.True(Host.Frames(InitRan));
+		LaunchController launcher = host.Launch();
 		File.Delete(Util.DataPath + "log/init.log");
 		return launcher;
 	}
@@ -72,6 +70,7 @@ public class PackageCheckTests
 			int asked = host.Server.RequestCount;
 			CheckFromLua(launcher);
 			Assert.True(Engine.RunUntil(() => launcher.tryObj.activeSelf, 20));
+			Assert.True(Host.Frames(() => host.Server.RequestCount >= asked + 3, 5));
 			Host.Frames(() => false, 0.3f);
 			Assert.Equal(asked + 3, host.Server.RequestCount);
 			Assert.Equal("Check new version error!", launcher.progMsg.text);

@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using LuaInterface;
 using LuaFramework;
 using Xunit;
+using static Host;
 
 /// <summary>
 /// PVP as the PVP UI starts it: Lua sets the game type and players through CallLuaUtil as the triple game loads.
@@ -12,19 +13,12 @@ using Xunit;
 /// </summary>
 public class PvpTests
 {
-	static object[] Lua(string chunk) =>
-		((LuaFunction)AppFacade.Instance.GetManager<LuaManager>("LuaManager").CallFunction("load", chunk)[0]).Call();
-
-	static int Num(string expr) => Convert.ToInt32(Lua("return " + expr)[0]);
-
 	static string Ui(string part) => Logic.Instance.getUI().transform.Find(part).GetComponent<Text>().text;
 
 	/// <summary>The PVP UI loads the triple game and, before its first frame, tells it the game type and players.</summary>
 	static Logic StartPvp(Host host)
 	{
-		host.PublishVersions("1.0.0");
-		LaunchScene.Build();
-		Assert.True(Host.Frames(() => File.Exists(Util.DataPath + "log/init.log")));
+		host.Launch();
 		Lua("require('wrap.registry').player.guide_step = 1000");
 		Logic logic = TripleScene.Load();
 		Lua("steps = {} local gs = require('gameserver') local f = gs.PVPStep " +

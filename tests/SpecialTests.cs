@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static TripleGameTests;
+using static Host;
 
 public class SpecialTests
 {

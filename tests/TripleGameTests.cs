@@ -6,6 +6,7 @@ using UnityEngine.UI;
 using LuaInterface;
 using LuaFramework;
 using Xunit;
+using static Host;
 
 public class TripleGameTests
 {
@@ -27,9 +28,7 @@ public class TripleGameTests
 	/// </summary>
 	public static Logic Start(Host host, int[] cells, int stamina = 100)
 	{
-		host.PublishVersions("1.0.0");
-		LaunchScene.Build();
-		Assert.True(Host.Frames(() => File.Exists(Util.DataPath + "log/init.log")));
+		host.Launch();
 		Lua("local p = require('wrap.registry').player p.stamina = " + stamina + " p.guide_step = #require('tmpl.newbie')"
 			+ " for _, m in pairs(require('tmpl.monster')) do m.score_limit = 1000000000 end");
 		if (cells != null)
@@ -39,12 +38,6 @@ public class TripleGameTests
 		Engine.Step();
 		Assert.True(Engine.RunUntil(() => !logic.ForbiddenInput, 10));
 		return logic;
-	}
-
-	public static void Lua(string code)
-	{
-		LuaManager lua = AppFacade.Instance.GetManager<LuaManager>("LuaManager");
-		((LuaFunction)lua.CallFunction("load", code)[0]).Call();
 	}
 
 	public static LuaTable Player()

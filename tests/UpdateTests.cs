@@ -9,10 +9,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using LuaFramework;
 using Xunit;
+using static Host;
 
 public class UpdateTests
 {
-	static bool InitRan() => File.Exists(Util.DataPath + "log/init.log");
 	static byte[] T(string text) => Encoding.UTF8.GetBytes(text);
 
 	/// <summary>Serves &lt;from&gt;-&lt;to&gt;.zip with its update.manifest and files.</summary>
