@@ -40,7 +40,7 @@ public static class SamplePatch
 	}
 
 	/// <summary>Copies the start and the end that basis and target share, and carries the middle as data.</summary>
-	static byte[] Delta(byte[] basis, byte[] target)
+	public static byte[] Delta(byte[] basis, byte[] target)
 	{
 		int head = 0, tail = 0;
 		while (head < basis.Length && head < target.Length && basis[head] == target[head])

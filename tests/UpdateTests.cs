@@ -25,37 +25,6 @@ public class UpdateTests
 					s.Write(data, 0, data.Length);
 	}
 
-	/// <summary>An Octodiff delta building `result`: a long[] {start, length} copies from the basis, a byte[] is data.</summary>
-	static byte[] Delta(byte[] result, params object[] commands)
-	{
-		MemoryStream m = new MemoryStream();
-		BinaryWriter w = new BinaryWriter(m);
-		byte[] hash = SHA1.HashData(result);
-		w.Write(Encoding.ASCII.GetBytes("OCTODELTA"));
-		w.Write((byte)1);
-		w.Write("SHA1");
-		w.Write(hash.Length);
-		w.Write(hash);
-		w.Write(Encoding.ASCII.GetBytes(">>>"));
-		foreach (object c in commands)
-		{
-			if (c is long[] copy)
-			{
-				w.Write((byte)0x60);
-				w.Write(copy[0]);
-				w.Write(copy[1]);
-			}
-			else
-			{
-				byte[] data = (byte[])c;
-				w.Write((byte)0x80);
-				w.Write((long)data.Length);
-				w.Write(data);
-			}
-		}
-		return m.ToArray();
-	}
-
 	/// <summary>Builds the launch scene and runs frames until `until`, keeping each progress text shown.</summary>
 	static LaunchController Launch(Func<LaunchController, bool> until, List<string> shown = null)
 	{
@@ -76,7 +45,7 @@ public class UpdateTests
 			// c already matches its md5: skipped, so its missing delta is never read
 			PublishPatch(host, "1.0.1", "1.0.2", "new|version.txt\ndel|doc/a.txt\nmod|doc/b.txt|"
 				+ Convert.ToHexStringLower(MD5.HashData(b2)) + "\nmod|doc/c.txt|" + Convert.ToHexStringLower(MD5.HashData(T("c"))) + "\n",
-				("version.txt", T("1.0.2")), ("doc/b.txt.delta", Delta(b2, new long[] { 0, b1.Length - 1 }, T(", patched\n"))));
+				("version.txt", T("1.0.2")), ("doc/b.txt.delta", SamplePatch.Delta(b1, b2)));
 
 			List<string> shown = new List<string>();
 			Launch(l => InitRan(), shown);
