@@ -69,6 +69,7 @@ public class LaunchController : MonoBehaviour
         if (tryObj != null)
         {
             tryObj.SetActive(true);
+            tryObj.transform.FindChild("con/retry/Image").GetComponent<Button>().onClick.RemoveAllListeners();
             tryObj.transform.FindChild("con/retry/Image").GetComponent<Button>().onClick.AddListener(() =>
             {
                 tryObj.SetActive(false);
@@ -97,6 +98,7 @@ public class LaunchController : MonoBehaviour
         if (tryObj != null)
         {
             tryObj.SetActive(true);
+            tryObj.transform.FindChild("con/retry/Image").GetComponent<Button>().onClick.RemoveAllListeners();
             tryObj.transform.FindChild("con/retry/Image").GetComponent<Button>().onClick.AddListener(() =>
             {
                 tryObj.SetActive(false);

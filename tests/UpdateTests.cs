@@ -92,6 +92,31 @@ public class UpdateTests
 	}
 
 	[Fact]
+	public void RetryPromptShownTwiceRunsTheUpdateOnceOnOneClick()
+	{
+		using (Host host = new Host())
+		{
+			host.PublishVersions("1.0.0", "1.0.1", "1.0.2");
+			PublishPatch(host, "1.0.0", "1.0.1", "new|version.txt\n", ("version.txt", T("1.0.1")));
+			PublishPatch(host, "1.0.1", "1.0.2", "new|version.txt\n", ("version.txt", T("1.0.2")));
+			host.StopServer();
+			LaunchController launcher = Launch(l => l.tryObj.activeSelf);
+			Button retry = launcher.tryObj.transform.FindChild("con/retry/Image").GetComponent<Button>();
+			retry.onClick.Invoke();
+			Assert.True(Host.Frames(() => launcher.tryObj.activeSelf));
+
+			host.Serve();
+			retry.onClick.Invoke();
+			Assert.True(Host.Frames(InitRan));
+			Host.Frames(() => false, 0.5f);
+			Assert.Equal(3, host.Server.RequestCount);
+			Assert.Single(File.ReadAllLines(Util.DataPath + "log/init.log"));
+			Assert.Equal("1.0.2", File.ReadAllText(Util.DataPath + "version.txt"));
+			Assert.Empty(Engine.errors);
+		}
+	}
+
+	[Fact]
 	public void MissingPatchStopsAndAManifestLineLeavingTheDataFolderIsRefused()
 	{
 		using (Host host = new Host())
