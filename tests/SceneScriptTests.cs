@@ -114,6 +114,13 @@ public class SceneScriptTests
 			Assert.Equal("1,050", text.text);
 			Engine.Run(1f);
 			Assert.Equal("2,000", text.text);
+			// the value already shown stays shown, and the next roll starts from it
+			field.text = "02000";
+			Engine.Run(1f);
+			Assert.Equal("2,000", text.text);
+			field.text = "2010";
+			Engine.Run(1.1f);
+			Assert.Equal("2,010", text.text);
 			Assert.Throws<FormatException>(() => field.text = "12k");
 			Assert.Empty(Engine.errors);
 		}

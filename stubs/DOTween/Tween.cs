@@ -59,6 +59,14 @@ namespace DG.Tweening
 				Startup();
 			}
 			double d = Duration, p = Math.Max(0, t - delay);
+			if (double.IsPositiveInfinity(d))
+			{
+				// An endless loop is never passed: nothing after it plays, and the playhead stays finite.
+				double end = Math.Max(loopPos, Math.Min(p, double.MaxValue));
+				Render(loopPos, end, callbacks);
+				loopPos = end;
+				return;
+			}
 			while (!killed)
 			{
 				if (p < (doneLoops + 1) * d - Eps)
