@@ -2660,7 +2660,7 @@ public class Logic : MonoBehaviour {
     /// <summary>
     /// Block IDs pack the column into the tens digit and the row into the units digit. For example,
     /// (3, 7) gives 37. The board runs 1..8 by 1..9, so IDs run from 11 to 89 with no collisions.
-    /// Every lookup keyed by ID, including _blocksSheet and PrintBlockTypeMatrix, depends on this
+    /// Every lookup keyed by ID, including _blocksSheet, depends on this
     /// formula.
     /// </summary>
     public int CalculateBlockID(int x, int y) {

@@ -15,9 +15,6 @@ public class Plot {
 		}
 	}
 
-	private bool _inited;
-
 	public void Init() {
-		_inited = true;
 	}
 }

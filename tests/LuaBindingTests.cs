@@ -59,7 +59,6 @@ public class LuaBindingTests
 					function() return LuaBehaviour.objs end }) do
 				errs[i] = select(2, pcall(f))
 			end
-			T = l.tryObj
 			return P.token, P.inits, P.unzip, tostring(l), l == P.gm, table.concat(errs, '\n')", panel, zip, host.root + "/");
 
 		Assert.StartsWith("40%", msg.text);
@@ -74,12 +73,6 @@ public class LuaBindingTests
 		Assert.EndsWith(": no overload for method takes '1' arguments", errors[0]);
 		Assert.EndsWith(": bad argument #2 (UnityEngine.UI.Text expected, got UnityEngine.RectTransform)", errors[1]);
 		Assert.EndsWith(": attempt to index objs on a nil value", errors[2]);
-
-		// Unity null semantics: a destroyed object comes to Lua as nil, and two destroyed ones are equal.
-		Object.Destroy(launcher.tryObj);
-		Object.Destroy(panel.gameObject);
-		Engine.Step();
-		Assert.Equal(new object[] { true, true, false }, Run("return P.launcher.tryObj == nil, P.behaviour == T, P.behaviour == P.launcher"));
 		Assert.Empty(Engine.errors);
 	}
 

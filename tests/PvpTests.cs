@@ -36,18 +36,10 @@ public class PvpTests
 	{
 		for (int x = 1; x <= 8; x++)
 			for (int y = 1; y <= 9; y++)
-				foreach (var (dx, dy) in new[] { (1, 0), (0, 1) })
+				foreach (var (dx, dy, dir) in new[] { (1, 0, "right"), (0, 1, "up") })
 					if (x + dx <= 8 && y + dy <= 9 && Scores(logic, x, y, x + dx, y + dy))
 					{
-						Camera cam = logic.transform.parent.GetComponent<Camera>();
-						Vector3 p = cam.WorldToScreenPoint(logic.transform.TransformPoint(logic.CalculatePositonWithPos(new Vector2(x, y))));
-						Input.SetMousePosition(p);
-						Input.SetMouseButton(0, true);
-						Engine.Step();
-						Input.SetMousePosition(p + new Vector3(dx * 30, dy * 30, 0));
-						Engine.Step();
-						Input.SetMouseButton(0, false);
-						Engine.Step();
+						Commands.Drag(logic, x, y, dir);
 						return;
 					}
 		Assert.Fail("no scoring move");

@@ -1,14 +1,10 @@
-// Stand-in for AppsFlyer (AppsFlyer Unity plugin, old API): records and prints each call; nothing is tracked.
-using System.Collections.Generic;
+// Stand-in for AppsFlyer (AppsFlyer Unity plugin, old API): prints each call; nothing is tracked.
 using UnityEngine;
 
 public class AppsFlyer
 {
-	public static List<string> calls = new List<string>();
-
 	static void Record(string call)
 	{
-		calls.Add(call);
 		Debug.Log("[AppsFlyer] " + call);
 	}
 

@@ -1,14 +1,10 @@
-// Stand-in for BuglyAgent (Tencent Bugly Unity plugin): records and prints each call; no crash reporting here.
-using System.Collections.Generic;
+// Stand-in for BuglyAgent (Tencent Bugly Unity plugin): prints each call; no crash reporting here.
 using UnityEngine;
 
 public sealed class BuglyAgent
 {
-	public static List<string> calls = new List<string>();
-
 	static void Record(string call)
 	{
-		calls.Add(call);
 		Debug.Log("[Bugly] " + call);
 	}
 

@@ -23,16 +23,13 @@ namespace Server
 		public int RequestCount => Volatile.Read(ref requestCount);
 		public int DelayMs { get; set; }
 
-		public StaticServer(string rootFolder, int port = 0)
+		public StaticServer(string rootFolder)
 		{
 			root = Path.GetFullPath(rootFolder);
-			if (port == 0)
-			{
-				var probe = new TcpListener(IPAddress.Loopback, 0);
-				probe.Start();
-				port = ((IPEndPoint)probe.LocalEndpoint).Port;
-				probe.Stop();
-			}
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
 			Url = "http://127.0.0.1:" + port;
 			listener.Prefixes.Add(Url + "/");
 			listener.Start();

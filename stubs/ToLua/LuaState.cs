@@ -160,7 +160,6 @@ return T
 			delegateMeta = NewMeta("delegate");
 			SetMetaFunc(delegateMeta, "__tostring", ObjToString);
 			SetMetaFunc(delegateMeta, "__eq", ObjEquals);
-			SetMetaFunc(delegateMeta, "__call", DelegateCall);
 			listMeta = NewMeta("array");
 			SetMetaFunc(listMeta, "__tostring", ObjToString);
 			SetMetaFunc(listMeta, "__index", ListIndex);
@@ -188,38 +187,10 @@ return T
 			lua.Pop(2);
 		}
 
-		public object[] DoString(string chunk, string chunkName = "LuaState.DoString")
-		{
-			Lua l = Enter();
-			int top = l.GetTop();
-			if (l.LoadBuffer(Encoding.UTF8.GetBytes(chunk), chunkName) != LuaStatus.OK) {
-				string msg = ToStr(l, -1);
-				l.SetTop(top);
-				throw new LuaException(msg) { fromLua = true };
-			}
-			return PCallResults(l, top, 0);
-		}
-
-		// Runs a file found like loadfile finds it (a bare name resolves through the search paths).
-		public object[] DoFile(string fileName)
-		{
-			object[] loaded = CallRef(GetFunction("loadfile"), fileName);
-			LuaFunction chunk = loaded[0] as LuaFunction;
-			if (chunk == null) {
-				throw new LuaException(loaded.Length > 1 ? Convert.ToString(loaded[1]) : "cannot load " + fileName) { fromLua = true };
-			}
-			return chunk.Call();
-		}
-
 		// Global function by (dotted) name, or null.
 		public LuaFunction GetFunction(string name)
 		{
 			return GetGlobal(name, LuaType.Function) as LuaFunction;
-		}
-
-		public LuaTable GetTable(string name)
-		{
-			return GetGlobal(name, LuaType.Table) as LuaTable;
 		}
 
 		public void BeginClass(Type t, Type baseType, string name = null)
@@ -654,29 +625,6 @@ return T
 		static int ObjEquals(IntPtr L)
 		{
 			Api(L).PushBoolean(Equals(ToLua.ToObject(L, 1), ToLua.ToObject(L, 2)));
-			return 1;
-		}
-
-		static int DelegateCall(IntPtr L)
-		{
-			Lua l = Api(L);
-			Delegate d = (Delegate)ToLua.ToObject(L, 1);
-			MethodInfo invoke = d.GetType().GetMethod("Invoke");
-			ParameterInfo[] ps = invoke.GetParameters();
-			object[] args = new object[ps.Length];
-			for (int i = 0; i < ps.Length; i++) {
-				args[i] = ToLua.ChangeType(ToLua.ToAny(L, i + 2), ps[i].ParameterType);
-			}
-			object r;
-			try {
-				r = d.DynamicInvoke(args);
-			} catch (TargetInvocationException e) {
-				throw e.InnerException;
-			}
-			if (invoke.ReturnType == typeof(void)) {
-				return 0;
-			}
-			Get(L).Push(l, r);
 			return 1;
 		}
 

@@ -43,11 +43,7 @@ namespace LuaInterface
 			case LuaType.String:
 				return l.ToBuffer(stackPos, false);
 			}
-			byte[] bytes = ToObject(L, stackPos) as byte[];
-			if (bytes == null) {
-				throw TypeError(L, stackPos, "string");
-			}
-			return bytes;
+			throw TypeError(L, stackPos, "string");
 		}
 
 		public static LuaFunction CheckLuaFunction(IntPtr L, int stackPos)
@@ -80,7 +76,7 @@ namespace LuaInterface
 			return CheckObject(L, stackPos, type);
 		}
 
-		// Accepts a Lua table (1..#t) of convertible values, or an array/list pushed from C#.
+		// Accepts a Lua table (1..#t) of convertible values, or an array pushed from C#.
 		public static T[] CheckObjectArray<T>(IntPtr L, int stackPos)
 		{
 			Lua l = LuaState.Api(L);
@@ -100,19 +96,11 @@ namespace LuaInterface
 				}
 				return array;
 			}
-			object o = ToObject(L, stackPos);
-			if (o is T[]) {
-				return (T[])o;
-			}
-			IList list = o as IList;
-			if (list == null) {
+			T[] o = ToObject(L, stackPos) as T[];
+			if (o == null) {
 				throw TypeError(L, stackPos, typeof(T).FullName + "[]");
 			}
-			T[] copy = new T[list.Count];
-			for (int i = 0; i < copy.Length; i++) {
-				copy[i] = (T)ChangeType(list[i], typeof(T));
-			}
-			return copy;
+			return o;
 		}
 
 		public static void Push(IntPtr L, Array array)

@@ -58,10 +58,9 @@ namespace UnityEngine
 
 	public sealed class ParticleSystem : Component
 	{
-		public bool isPlaying { get; private set; } = true;
-		public bool isPaused { get; private set; }
-		public void Play() { isPlaying = true; isPaused = false; }
-		public void Pause() { isPlaying = false; isPaused = true; }
+		// Particles are drawn by the renderer; there is nothing here to play or pause.
+		public void Play() { }
+		public void Pause() { }
 	}
 
 	public sealed class AudioSource : Behaviour { }

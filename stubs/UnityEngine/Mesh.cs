@@ -7,7 +7,6 @@ namespace UnityEngine
 	{
 		public Vector3[] vertices { get; set; } = new Vector3[0];
 		public int[] triangles { get; set; } = new int[0];
-		public int vertexCount { get { return vertices.Length; } }
 
 		// Vertices are moved by each instance's matrix (if useMatrices); triangle indices are offset past the earlier meshes.
 		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes = true, bool useMatrices = true)

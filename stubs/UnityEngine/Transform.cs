@@ -55,7 +55,6 @@ namespace UnityEngine {
 		static float Inv(float f) => f == 0 ? 0 : 1 / f;
 
 		public Vector3 TransformPoint(Vector3 position) => localToWorldMatrix.MultiplyPoint3x4(position);
-		public Vector3 InverseTransformPoint(Vector3 position) => worldToLocalMatrix.MultiplyPoint3x4(position);
 		public void Rotate(Vector3 eulers) => lr = lr * Quaternion.Euler(eulers);
 
 		public Transform parent { get => p; set => SetParent(value); }
