@@ -1,5 +1,5 @@
-using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using LuaInterface;
@@ -31,40 +31,14 @@ public class PvpTests
 		return logic;
 	}
 
-	/// <summary>Drags a block whose swap to the right or up makes a line of three.</summary>
+	/// <summary>Drags the block of the move the game itself would hint (TripleGame.CheckDeadMatrix).</summary>
 	static void DragScoring(Logic logic)
 	{
-		for (int x = 1; x <= 8; x++)
-			for (int y = 1; y <= 9; y++)
-				foreach (var (dx, dy, dir) in new[] { (1, 0, "right"), (0, 1, "up") })
-					if (x + dx <= 8 && y + dy <= 9 && Scores(logic, x, y, x + dx, y + dy))
-					{
-						Commands.Drag(logic, x, y, dir);
-						return;
-					}
-		Assert.Fail("no scoring move");
-	}
-
-	static bool Scores(Logic logic, int ax, int ay, int bx, int by)
-	{
-		Func<int, int, int> type = (x, y) =>
-		{
-			if (x < 1 || x > 8 || y < 1 || y > 9) return -1;
-			int cx = x == ax && y == ay ? bx : x == bx && y == by ? ax : x;
-			int cy = x == ax && y == ay ? by : x == bx && y == by ? ay : y;
-			return (int)logic.GetBlockWithPos(cx, cy).blockType;
-		};
-		foreach (var (x, y) in new[] { (ax, ay), (bx, by) })
-		{
-			int t = type(x, y);
-			int h = 1, v = 1;
-			for (int i = 1; type(x - i, y) == t; i++) h++;
-			for (int i = 1; type(x + i, y) == t; i++) h++;
-			for (int i = 1; type(x, y - i) == t; i++) v++;
-			for (int i = 1; type(x, y + i) == t; i++) v++;
-			if (h >= 3 || v >= 3) return true;
-		}
-		return false;
+		TripleGame game = (TripleGame)typeof(Logic).GetField("_curGame", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(logic);
+		Vector2 pos = Vector2.zero;
+		EliminateDirection dir = EliminateDirection.ED_NODIRECTION;
+		Assert.False(game.CheckDeadMatrix(ref pos, ref dir), "no scoring move");
+		Commands.Drag(logic, (int)pos.x, (int)pos.y, dir.ToString().Substring(3).ToLowerInvariant());
 	}
 
 	[Fact]

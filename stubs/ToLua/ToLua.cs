@@ -32,7 +32,7 @@ namespace LuaInterface
 			throw TypeError(L, stackPos, "string");
 		}
 
-		// A Lua string's raw bytes (or a byte[] passed back from C#).
+		// A Lua string's raw bytes.
 		public static byte[] CheckByteBuffer(IntPtr L, int stackPos)
 		{
 			Lua l = LuaState.Api(L);
