@@ -140,7 +140,6 @@ public class EliminateBullet : MonoBehaviour
             angleOffset = 0;
         }
 
-        angleOffset = 0;
         float angle = Mathf.Atan(b.x / b.y) * 180 / Mathf.PI + angleOffset;
         return angle;
     }

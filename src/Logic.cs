@@ -3046,18 +3046,19 @@ public class Logic : MonoBehaviour {
     
     public void CreateMonsterBox(string model, int count) {
         
-        // Box IDs are the queue length plus 1 at creation. They match the key in _boxes and the
-        // number in the model name, which the input code uses to recognise chest clicks.
-        AddBoxQueue (_boxQueue.Count+1);
+        // Box IDs count up from _boxIndex, which restarts at 1 once the queue is empty. They match
+        // the key in _boxes and the number in the model name, which the input code uses to
+        // recognise chest clicks.
+        AddBoxQueue (_boxIndex);
         GameObject boxModel = Instantiate (Resources.Load ("prefabs/box/box3")) as GameObject;
         boxModel.transform.SetParent (this.transform);
         boxModel.transform.GetComponent<Animation> ().Play ("normal");
         boxModel.transform.localPosition = new Vector3 (0.611f, 1.447f, 0);
         boxModel.transform.localScale = new Vector3 (0, _crossInterval, _crossInterval);
-        boxModel.transform.name = _boxNameFMT + _boxQueue.Count.ToString ();
+        boxModel.transform.name = _boxNameFMT + _boxIndex.ToString ();
 
-        MonsterBox box = new MonsterBox (boxModel, _boxQueue.Count.ToString (), count, BoxType.BT_MONSTER);
-        _boxes.Add (_boxQueue.Count, box);
+        MonsterBox box = new MonsterBox (boxModel, _boxIndex.ToString (), count, BoxType.BT_MONSTER);
+        _boxes.Add (_boxIndex++, box);
 
         CheckMonsterBox (_crossInterval);
     }
@@ -3065,7 +3066,7 @@ public class Logic : MonoBehaviour {
     public void CreateBox(string model, int count, BoxType type) {
         TTSoundManager.PlaySoundEffect ("audios/tt_get_box");
 		
-        AddBoxQueue (_boxQueue.Count+1);
+        AddBoxQueue (_boxIndex);
         GameObject boxModel = null;
         if (type == BoxType.BT_MONSTER)
             boxModel = Instantiate (Resources.Load ("prefabs/box/box1")) as GameObject;
@@ -3075,10 +3076,10 @@ public class Logic : MonoBehaviour {
         boxModel.transform.GetComponent<Animation> ().Play ("down");
         boxModel.transform.localPosition = new Vector3 (0.611f, 1.447f, 0);
         boxModel.transform.localScale = new Vector3 (0, _crossInterval, _crossInterval);
-        boxModel.transform.name = _boxNameFMT + _boxQueue.Count.ToString ();
+        boxModel.transform.name = _boxNameFMT + _boxIndex.ToString ();
         
-        MonsterBox box = new MonsterBox (boxModel, _boxQueue.Count.ToString (), count, type);
-        _boxes.Add (_boxQueue.Count, box);
+        MonsterBox box = new MonsterBox (boxModel, _boxIndex.ToString (), count, type);
+        _boxes.Add (_boxIndex++, box);
 
         // Boxes land at fixed slots across the top. The tenth and later boxes share the last slot,
         // because the index is capped at 9.

@@ -1250,12 +1250,13 @@ public class TripleGame
         {
             for (int x = 1; x <= _columnMax; x++)
             {
-                // Decodes the GetBoard layout: 30201 gives type 30201 / 10000 = 3 and special
-                // (30201 % 10000) / 100 = 2. The lowest two digits are not read here.
+                // Decodes the GetBoard layout: 30201 gives type 30201 / 10000 = 3, special
+                // (30201 % 10000) / 100 = 2 and health 30201 % 100 = 1.
                 BlockType blockType = (BlockType)(board[i] / 10000);
                 SpecialBlockType specialType = (SpecialBlockType)((board[i] % 10000) / 100);
                 SetBlockTypeMatrix(new Vector2(x, y), blockType);
                 Block block = CreateBlock(new Vector2(x, y), blockType, parent, specialType);
+                block.Health = board[i] % 100;
                 SetBlockSheet(block.blockID, block);
                 // Recovered blocks start hidden; ShowGameEffect switches them on with the landing
                 // animation.

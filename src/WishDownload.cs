@@ -59,6 +59,11 @@ public class WishDownload : MonoBehaviour {
                 downloadSuc();
                 DW = null;
             }
+            else if(DW.flag==0)
+            {
+                updateTxt("下载失败");
+                DW = null;
+            }
             
         }
     }
@@ -181,14 +186,7 @@ public class WishDownload : MonoBehaviour {
                 lStartPos = fs.Length;
                 fs.Seek(lStartPos, SeekOrigin.Current);
              
-                HttpWebRequest req = (System.Net.HttpWebRequest)WebRequest.CreateDefault(new Uri(url));
-                req.Method = "HEAD";
-                HttpWebResponse rsp = (System.Net.HttpWebResponse)req.GetResponse();
-                if (rsp.StatusCode == HttpStatusCode.OK)
-                {
-                    totalLen = rsp.ContentLength;
-                }
-                rsp.Close();
+                totalLen = GetHttpLength(url);
             }
             else {
                 fs = new FileStream(name,FileMode.Create);
@@ -196,6 +194,7 @@ public class WishDownload : MonoBehaviour {
             }
 
             Debug.Log("lStartPos="+lStartPos);
+            HttpWebResponse rsp = null;
 
             try  
             {
@@ -206,10 +205,12 @@ public class WishDownload : MonoBehaviour {
 
                 double saveLen = lStartPos;
 
-                HttpWebResponse rsp = (System.Net.HttpWebResponse)req.GetResponse();  
+                rsp = (System.Net.HttpWebResponse)req.GetResponse();  
                 if (rsp.StatusCode == HttpStatusCode.OK)  
                 {  
                     totalLen = rsp.ContentLength;  
+                    fs.SetLength(0);
+                    saveLen = 0;
                 }  
                 else  
                 {  
@@ -263,10 +264,12 @@ public class WishDownload : MonoBehaviour {
                     }
                 }
             }  
-            catch (Exception)
+            catch (Exception e)
             {
                 flag = 0;
+                Debug.Log(e.ToString());
                 fs.Close();
+                if (rsp != null) rsp.Close();
             }  
         }  
     }

@@ -36,7 +36,8 @@ public class DownloadTests
 			Directory.CreateDirectory(Util.DataPath);
 			File.WriteAllBytes(Temp, served.Take(100000).ToArray());
 
-			Downloader(out Text percent).onClick.Invoke();
+			Button button = Downloader(out Text percent);
+			button.onClick.Invoke();
 			List<string> shown = new List<string>();
 			Assert.True(Host.Frames(() => { shown.Add(percent.text); return percent.text == "100%"; }));
 			Assert.Equal(served, File.ReadAllBytes(Installed));
@@ -44,6 +45,42 @@ public class DownloadTests
 			// a HEAD for the length, then one ranged GET from 100000 on: nothing below a third was shown
 			Assert.Equal(2, host.Server.RequestCount);
 			Assert.DoesNotContain(shown, s => s.Length > 0 && double.Parse(s.TrimEnd('%')) < 33.3);
+
+			// a host that ignores the range sends the whole file, which replaces the partial one
+			File.Delete(Installed);
+			File.WriteAllBytes(Temp, served.Take(100000).ToArray());
+			host.Server.IgnoreRange = true;
+			percent.text = "";
+			button.onClick.Invoke();
+			Assert.True(Host.Frames(() => percent.text == "100%"));
+			Assert.Equal(served, File.ReadAllBytes(Installed));
+			Assert.Empty(Engine.errors);
+		}
+	}
+
+	[Fact]
+	public void UnreachableServerShowsTheFailureAndTheNextClickResumes()
+	{
+		using (Host host = new Host())
+		{
+			byte[] served = new byte[300000];
+			new System.Random(7).NextBytes(served);
+			File.WriteAllBytes(Path.Combine(host.www, "StreamingAssets.zip"), served);
+			Directory.CreateDirectory(Util.DataPath);
+			File.WriteAllBytes(Temp, served.Take(100000).ToArray());
+			host.StopServer();
+
+			Button button = Downloader(out Text percent);
+			button.onClick.Invoke();
+			Assert.True(Host.Frames(() => percent.text == "下载失败"));
+			// the partial file was closed and kept
+			using (FileStream fs = new FileStream(Temp, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+				Assert.Equal(100000, fs.Length);
+
+			host.Serve();
+			button.onClick.Invoke();
+			Assert.True(Host.Frames(() => percent.text == "100%"));
+			Assert.Equal(served, File.ReadAllBytes(Installed));
 			Assert.Empty(Engine.errors);
 		}
 	}

@@ -86,10 +86,14 @@ public class ImageDownloadTests
 			Assert.NotNull(anim.GetComponent<UniGifPlayer>());
 			Assert.Equal(40, anim.texture.width);
 			Assert.Equal(Gif(40, 30), File.ReadAllBytes(images.getFileName(gif)));
+			// the cached gif starts while a chat image downloads, and leaves that download running
 			anim.texture = null;
+			pic.texture = null;
+			images.SetAsyncImageCommon(Serve(host, "d.png", new Texture2D(20, 10).EncodeToPNG()), "pic");
 			images.SetAsyncImageCommon(gif, "anim");
-			Assert.True(Host.Frames(() => anim.texture != null));
+			Assert.True(Host.Frames(() => anim.texture != null && pic.texture != null));
 			Assert.Equal(30, anim.texture.height);
+			Assert.Equal(20, pic.texture.width);
 			Assert.Empty(Engine.errors);
 		}
 	}
@@ -120,6 +124,18 @@ public class ImageDownloadTests
 			Assert.True(Host.Frames(() => { sprites.SetAsyncImage(missing, "avatar"); return host.Server.RequestCount == 4; }));
 			Assert.Null(avatar.sprite);
 			Assert.Empty(Directory.GetFiles(Application.persistentDataPath + "/ImageCache/"));
+
+			// So does a download stopped by deactivation, and a request while inactive starts nothing.
+			string png = Serve(host, "a.png", new Texture2D(8, 8).EncodeToPNG());
+			string png2 = Serve(host, "b.png", new Texture2D(16, 16).EncodeToPNG());
+			sprites.SetAsyncImage(png, "avatar");
+			sprites.gameObject.SetActive(false);
+			sprites.SetAsyncImage(png2, "avatar");
+			sprites.gameObject.SetActive(true);
+			sprites.SetAsyncImage(png, "avatar");
+			Assert.True(Host.Frames(() => avatar.sprite != null));
+			sprites.SetAsyncImage(png2, "avatar");
+			Assert.True(Host.Frames(() => avatar.sprite.rect.width == 16));
 			Assert.Empty(Engine.errors);
 		}
 	}

@@ -84,18 +84,22 @@ public class MonsterTests
 			Launch(host);
 			Lua("local p = require('wrap.registry').player " +
 				"p.monster_box = { open = true, events = { { id = 1004, value = 5 } } } " +
-				"p.game_boxes = { { mid = 600111, events = { { id = 1005, value = 70 }, { id = 1006, value = 2 } } } }");
+				"p.game_boxes = { { mid = 600111, events = { { id = 1005, value = 70 }, { id = 1006, value = 2 } } } } " +
+				"require('gameserver').rewards = { { id = 1005, min = 40, max = 40 } }");
 			Logic logic = TripleScene.Load();
 			Engine.Step();
 			Assert.True(logic.ForbiddenInput);
-			Assert.True(Engine.RunUntil(() => Num("require('wrap.registry').player.diamond") == 2, 20));
+			// a chest dropped once the first is gone, while the second still waits, queues as the third
+			Assert.True(Engine.RunUntil(() => Num("require('wrap.registry').player.stamina") == 105, 20));
+			logic.CreateMonsterBox("box3", 1);
+			Assert.True(Engine.RunUntil(() => Num("require('wrap.registry').player.gold") == 110, 20));
 			Engine.Run(1);
-			Assert.Equal(105, Num("require('wrap.registry').player.stamina"));
-			Assert.Equal(70, Num("require('wrap.registry').player.gold"));
+			Assert.Equal(2, Num("require('wrap.registry').player.diamond"));
 			Assert.Equal(0, Num("#require('wrap.registry').player.game_boxes"));
 			Assert.False(logic.ForbiddenInput);
 			Assert.False(logic.CheckMonsterBoxOpen());
 			Assert.Null(logic.transform.Find("xiang-2"));
+			Assert.Null(logic.transform.Find("xiang-3"));
 			Assert.Empty(Engine.errors);
 		}
 	}

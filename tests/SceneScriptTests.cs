@@ -133,7 +133,7 @@ public class SceneScriptTests
 		Assert.Equal("-1,000", FormatMoney.convert("-1000"));
 		Assert.Equal("0", FormatMoney.convert(0));
 		Assert.Equal(1234567, FormatMoney.recover("1,234,567"));
-		Assert.Throws<OverflowException>(() => FormatMoney.convert(3000000000L));
+		Assert.Equal("3,000,000,000", FormatMoney.convert(3000000000L));
 		Assert.Throws<FormatException>(() => FormatMoney.recover("1 234"));
 	}
 
@@ -178,6 +178,25 @@ public class SceneScriptTests
 			bar.updatePercent(0f);
 			Engine.Run(1.3f);
 			Near(-0.208f, mask.localPosition.x);
+			Assert.Empty(Engine.errors);
+		}
+	}
+
+	[Fact]
+	public void RedPointBouncesUntilTheBadgeIsDestroyed()
+	{
+		using (new Host())
+		{
+			GameObject badge = new GameObject("badge");
+			Component red = badge.AddComponent(Type.GetType("ixteria.RedPointAnimation, Game"));
+			red.GetType().GetField("delay", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(red, 0.5f);
+			Transform dot = badge.transform.Find("RedPoint");
+			Engine.Run(0.7f);
+			Assert.InRange(dot.localPosition.y, 0f, 1.9f);
+			UnityEngine.Object.Destroy(badge);
+			Engine.Run(3f);
+			// nothing is left tweening
+			Assert.Equal(0, DG.Tweening.DOTween.KillAll());
 			Assert.Empty(Engine.errors);
 		}
 	}

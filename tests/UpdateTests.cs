@@ -132,8 +132,9 @@ public class UpdateTests
 			PublishPatch(host, "1.0.0", "1.0.1", "new|../outside.txt\n");
 			List<string> shown = new List<string>();
 			launcher.tryObj.transform.FindChild("con/retry/Image").GetComponent<Button>().onClick.Invoke();
-			Assert.True(Host.Frames(() => { shown.Add(launcher.progMsg.text); return InitRan(); }));
+			Host.Frames(() => { shown.Add(launcher.progMsg.text); return false; }, 1);
 			Assert.Contains("update.manifest maybe corrupted!", shown);
+			Assert.False(InitRan());
 			Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "outside.txt")));
 			Assert.Equal("1.0.0", File.ReadAllText(Util.DataPath + "version.txt"));
 		}

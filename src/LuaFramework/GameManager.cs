@@ -216,7 +216,7 @@ namespace LuaFramework {
                  yield return www;
                  yield return StartCoroutine(UnzipWithPath(resPath + "StreamingAssets.zip", dataPath, www.bytes));
             }
-            if(Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.WindowsEditor)
+            else if(Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.WindowsEditor)
             {
                  yield return StartCoroutine(UnzipWithPath(resPath + "StreamingAssets.zip", dataPath, null));
                  File.Delete(dataPath + "StreamingAssets.zip");
@@ -240,7 +240,7 @@ namespace LuaFramework {
 			
             message = "解包完成!!!";
 
-            File.Create(Util.DataPath + AppConst.unzipOverFile);
+            File.Create(Util.DataPath + AppConst.unzipOverFile).Close();
             facade.SendMessageCommand("UpdateMessage", message);
             yield return new WaitForSeconds(0.1f);
 
@@ -340,7 +340,7 @@ namespace LuaFramework {
             
             string currVersion = File.ReadAllText(Util.DataPath + "version.txt");
             List<string> updateList = new List<string>();
-            string[] versionList = www.text.Split('\n');
+            string[] versionList = www.text.Split(new char[] {'\n'}, StringSplitOptions.RemoveEmptyEntries);
 
             for (int i = versionList.Length - 1; i >= 0; --i) {
                 string version = versionList[i];
@@ -431,6 +431,7 @@ namespace LuaFramework {
                     (tokens.Length < 2 || !IsInsideFolder(Util.DataPath, Util.DataPath + tokens[1].Trim()) ||
                      !IsInsideFolder(patchRoot, patchRoot + "/" + tokens[1].Trim()))) {
                     launcher.LogDetail ("update.manifest maybe corrupted!", true);
+                    curVersionFlag = false;
                     yield break;
                 }
                 if (oper == "del") {
@@ -481,6 +482,7 @@ namespace LuaFramework {
                 }
                 else {
                     launcher.LogDetail ("update.manifest maybe corrupted!", true);
+                    curVersionFlag = false;
                     yield break;
                 }
                 yield return new WaitForEndOfFrame();

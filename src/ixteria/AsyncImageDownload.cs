@@ -88,7 +88,7 @@ namespace ixteria
                         icon.sprite = spriteDefault;
                         // Unity cannot start a coroutine on an inactive GameObject, so the load is
                         // skipped and the icon keeps the default sprite.
-                        if (gameObject.activeSelf)
+                        if (gameObject.activeInHierarchy)
                         {
                             StartCoroutine(DownloadImage(url, name, isFromParent));
                         }
@@ -97,7 +97,7 @@ namespace ixteria
                 }
                 else
                 {
-                    if (gameObject.activeSelf)
+                    if (gameObject.activeInHierarchy)
                     {
                         StartCoroutine(LoadLocalImage(url, name, isFromParent));
                     }
@@ -281,11 +281,10 @@ namespace ixteria
                         UniGifPlayer gifPlayer = GetUniGifPlayer(targetImage);
                         if (gifPlayer != null)
                         {
-                            // StopAllCoroutines stops every coroutine on the net manager,
-                            // including other loads started from this class, before the gif
-                            // starts.
-                            LuaFramework.LuaHelper.GetNetManager().StopAllCoroutines();
-                            LuaFramework.LuaHelper.GetNetManager().StartCoroutine(gifPlayer.SetGifBytesCoroutine(data, true));
+                            // The gif runs on its player, so StopAllCoroutines stops only an
+                            // earlier gif on this image before the new one starts.
+                            gifPlayer.StopAllCoroutines();
+                            gifPlayer.StartCoroutine(gifPlayer.SetGifBytesCoroutine(data, true));
                         }
                     }
                     else
@@ -317,9 +316,9 @@ namespace ixteria
                 UniGifPlayer gifPlayer = GetUniGifPlayer(targetImage);
                 if (gifPlayer != null)
                 {
-                    LuaFramework.LuaHelper.GetNetManager().StopAllCoroutines();
+                    gifPlayer.StopAllCoroutines();
                     // The gif player reads the cached file itself through the file URL.
-                    LuaFramework.LuaHelper.GetNetManager().StartCoroutine(gifPlayer.SetGifFromUrlCoroutine(filePath, true));
+                    gifPlayer.StartCoroutine(gifPlayer.SetGifFromUrlCoroutine(filePath, true));
                 }
             }
             else

@@ -18,8 +18,8 @@ namespace ixteria
         private string path = string.Empty;
         /// <summary>
         /// Holds urls with a download in flight, keyed by hash code. An entry is added before the
-        /// coroutine starts and removed when it ends, so repeat requests for that url are dropped
-        /// meanwhile.
+        /// coroutine starts and removed when it ends or the object is deactivated, so repeat
+        /// requests for that url are dropped meanwhile.
         /// </summary>
         Dictionary<string, string> dicUrl = new Dictionary<string, string>();
         private Sprite spriteMale;
@@ -33,6 +33,12 @@ namespace ixteria
             // A missing prefab or SpriteRenderer throws here.
             spriteMale = Resources.Load<GameObject>("prefabs/ResRef/role_008").GetComponent<SpriteRenderer>().sprite;
             spriteFemale = Resources.Load<GameObject>("prefabs/ResRef/role_009").GetComponent<SpriteRenderer>().sprite;
+        }
+
+        // Deactivation stops the downloads in flight, so their urls are freed for another request.
+        void OnDisable()
+        {
+            dicUrl.Clear();
         }
 
         void Start()
@@ -69,6 +75,7 @@ namespace ixteria
                     {
                         return;
                     }
+                    if (this.gameObject.activeInHierarchy)
                     {
                         dicUrl.Add(url.GetHashCode().ToString(), url);
                         StartCoroutine(DownloadImage(url, name));
@@ -76,7 +83,7 @@ namespace ixteria
                 }
                 else
                 {
-                    if (this.gameObject.activeSelf)
+                    if (this.gameObject.activeInHierarchy)
                     {
                         StartCoroutine(LoadLocalImage(url, name));
                     }
@@ -139,6 +146,7 @@ namespace ixteria
             // This runs after success, an error, or a caught exception alike, which frees the url
             // for another request.
             dicUrl.Remove(url.GetHashCode().ToString());
+            www.Dispose();
         }
         private IEnumerator LoadLocalImage(string url, string name)
         {
@@ -156,6 +164,7 @@ namespace ixteria
             {
                 Debug.Log("OBJ  已回收");
             }
+            www.Dispose();
         }
 
         #region 遍历大小调整方法

@@ -7,8 +7,9 @@ namespace ixteria
         public void OnClickCopyText( string str )
         {
             // These Java calls only work in an Android player.
-            AndroidJavaObject jo = new AndroidJavaObject("com.androidclicp.ClipboardTools");
-            AndroidJavaObject currentActivity = (new AndroidJavaClass("com.unity3d.player.UnityPlayer")).GetStatic<AndroidJavaObject>("currentActivity");
+            using AndroidJavaObject jo = new AndroidJavaObject("com.androidclicp.ClipboardTools");
+            using AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            using AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
             // With no current activity the helper gets no context, so the copy is skipped.
             if ( null == currentActivity) {
                 return;

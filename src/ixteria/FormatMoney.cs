@@ -11,8 +11,8 @@ namespace ixteria
         public static string convert(object input)
         {
             // N0 groups digits by the current culture with no decimals, e.g. 1234567 gives
-            // "1,234,567". The input must convert to Int32.
-            string text = string.Format("{0:N0}", Convert.ToInt32(input));
+            // "1,234,567". The input must convert to Int64.
+            string text = string.Format("{0:N0}", Convert.ToInt64(input));
             return text;
         }
         public static int recover(string input)

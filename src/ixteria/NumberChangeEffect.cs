@@ -53,6 +53,7 @@ namespace ixteria
                 offset = 0;
                 content.text = FormatMoney.convert(value);
                 number = value;
+                return;
             }
             content.transform.DOShakeScale(time, new Vector3(0.3f, 0, 0), countChange, 90, true);
             Sequence s = DOTween.Sequence();

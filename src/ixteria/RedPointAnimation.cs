@@ -16,7 +16,9 @@ namespace ixteria
 
         private void OnDestroy()
         {
-            // Hidden first because Destroy only takes effect at the end of the frame.
+            // The endless bounce stops with the badge. The dot is hidden first because Destroy only
+            // takes effect at the end of the frame.
+            DOTween.Kill(this);
             aniObj.SetActive(false);
             Destroy(aniObj);
         }
@@ -47,7 +49,7 @@ namespace ixteria
             float scale = aniObj.transform.localScale.y;
             float posY = aniObj.transform.localPosition.y;
             
-            Sequence s = DOTween.Sequence();
+            Sequence s = DOTween.Sequence().SetTarget(this);
             s.SetLoops(-1);
             s.AppendInterval(delay);
             s.AppendCallback(() =>

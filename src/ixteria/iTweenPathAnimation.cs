@@ -34,6 +34,7 @@ namespace ixteria
 		public void Run(TweenCallback callback = null)
 		{
 			iTweenPath iTweenPath = GetComponent<iTweenPath> ();
+			this.callback = callback;
 			
 			Vector3[] nodePositionList = new Vector3[iTweenPath.nodeCount];
 			for (int i = 0; i < iTweenPath.nodeCount; i++)
@@ -64,7 +65,7 @@ namespace ixteria
 				editDuringTime += Time.deltaTime;
 				if (editDuringTime >= editRefreshInterval) {
 					editDuringTime = 0;
-					Run();
+					Run(callback);
 				}
 			}
 		}

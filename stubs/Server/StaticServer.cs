@@ -1,7 +1,7 @@
 // Stand-in for the game's patch CDN, version-check (GM) server and download host: serves the files of a
-// folder over HTTP on 127.0.0.1 (GET and HEAD, Range requests; the query string is ignored, so
-// /gm/index.php?p=front&... answers with the file <root>/gm/index.php). POST bodies (the error report)
-// are kept in `posts` and answered 200.
+// folder over HTTP on 127.0.0.1 (GET and HEAD, Range requests unless IgnoreRange is set, as by a host
+// without range support; the query string is ignored, so /gm/index.php?p=front&... answers with the file
+// <root>/gm/index.php). POST bodies (the error report) are kept in `posts` and answered 200.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,6 +22,7 @@ namespace Server
 		public string Url { get; }
 		public int RequestCount => Volatile.Read(ref requestCount);
 		public int DelayMs { get; set; }
+		public bool IgnoreRange { get; set; }
 
 		public StaticServer(string rootFolder)
 		{
@@ -70,7 +71,7 @@ namespace Server
 					byte[] bytes = await File.ReadAllBytesAsync(path);
 					long start = 0, end = bytes.Length - 1;
 					string range = request.Headers["Range"];
-					if (range != null && range.StartsWith("bytes="))
+					if (range != null && range.StartsWith("bytes=") && !IgnoreRange)
 					{
 						string[] parts = range.Substring(6).Split('-');
 						start = long.Parse(parts[0]);
