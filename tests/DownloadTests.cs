@@ -25,16 +25,23 @@ public class DownloadTests
 		return button;
 	}
 
+	/// <summary>Serves 300000 random bytes and leaves their first 100000 as the partial download.</summary>
+	static byte[] ServedWithPartial(Host host)
+	{
+		byte[] served = new byte[300000];
+		new System.Random(7).NextBytes(served);
+		File.WriteAllBytes(Path.Combine(host.www, "StreamingAssets.zip"), served);
+		Directory.CreateDirectory(Util.DataPath);
+		File.WriteAllBytes(Temp, served.Take(100000).ToArray());
+		return served;
+	}
+
 	[Fact]
 	public void PartialFileIsResumedIntoTheServedBytes()
 	{
 		using (Host host = new Host())
 		{
-			byte[] served = new byte[300000];
-			new System.Random(7).NextBytes(served);
-			File.WriteAllBytes(Path.Combine(host.www, "StreamingAssets.zip"), served);
-			Directory.CreateDirectory(Util.DataPath);
-			File.WriteAllBytes(Temp, served.Take(100000).ToArray());
+			byte[] served = ServedWithPartial(host);
 
 			Button button = Downloader(out Text percent);
 			button.onClick.Invoke();
@@ -48,7 +55,7 @@ public class DownloadTests
 
 			// a host that ignores the range sends the whole file, which replaces the partial one
 			File.Delete(Installed);
-			File.WriteAllBytes(Temp, served.Take(100000).ToArray());
+			ServedWithPartial(host);
 			host.Server.IgnoreRange = true;
 			percent.text = "";
 			button.onClick.Invoke();
@@ -63,11 +70,7 @@ public class DownloadTests
 	{
 		using (Host host = new Host())
 		{
-			byte[] served = new byte[300000];
-			new System.Random(7).NextBytes(served);
-			File.WriteAllBytes(Path.Combine(host.www, "StreamingAssets.zip"), served);
-			Directory.CreateDirectory(Util.DataPath);
-			File.WriteAllBytes(Temp, served.Take(100000).ToArray());
+			byte[] served = ServedWithPartial(host);
 			host.StopServer();
 
 			Button button = Downloader(out Text percent);
