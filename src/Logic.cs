@@ -299,7 +299,7 @@ public class Logic : MonoBehaviour {
 
         var textScoreGameObj = GameObject.Find ("Canvas/TripleUI/TripleUI(Clone)/testscore");
         testScoreTextPreStep = GameObject.Find ("Canvas/TripleUI/TripleUI(Clone)/testscorePreStep").GetComponent<Text> ();
-        if (null != (UnityEngine.Object)textScoreGameObj){
+        if (null != textScoreGameObj){
             testScoreText = textScoreGameObj.GetComponent<Text>();
         }
     }
@@ -317,9 +317,9 @@ public class Logic : MonoBehaviour {
         Canvas uiRoot = GameObject.FindGameObjectWithTag ("UIRoot").GetComponent<Canvas> ();
         Camera uiCam = GameObject.FindGameObjectWithTag ("UIRoot").GetComponent<Canvas> ().worldCamera;
 
-        var viewPortPoint = _myCamera.WorldToScreenPoint (position);  
-        viewPortPoint.z = uiRoot.GetComponent<RectTransform> ().anchoredPosition3D.z;  
-        var worldPosition = uiCam.ScreenToWorldPoint (viewPortPoint); 
+        var screenPoint = _myCamera.WorldToScreenPoint (position);  
+        screenPoint.z = uiRoot.GetComponent<RectTransform> ().anchoredPosition3D.z;  
+        var worldPosition = uiCam.ScreenToWorldPoint (screenPoint); 
         return worldPosition;
     }
 
@@ -327,16 +327,14 @@ public class Logic : MonoBehaviour {
     public Vector3 UIPointToTripleGamePoint(Vector3 position){
         Camera uiCam = GameObject.FindGameObjectWithTag ("UIRoot").GetComponent<Canvas> ().worldCamera; 
         var screenPoint = uiCam.WorldToScreenPoint (position);
-        var v3 = _myCamera.ScreenToWorldPoint(screenPoint);
-        return v3;
+        return _myCamera.ScreenToWorldPoint(screenPoint);
     }
 
     public Vector3 UIPointToTripleGamePointTop(Vector3 position){
 
         Camera gameCam = GameObject.Find ("HomeSpace/TripleGame(Clone)").GetComponent<Camera> ();  
-        Camera UICam = GameObject.FindGameObjectWithTag ("UICamera").GetComponent<Camera> ();
-        var viewPortPoint = gameCam.ViewportToWorldPoint (UICam.WorldToViewportPoint (position));
-        return viewPortPoint;
+        Camera uiCam = GameObject.FindGameObjectWithTag ("UICamera").GetComponent<Camera> ();
+        return gameCam.ViewportToWorldPoint (uiCam.WorldToViewportPoint (position));
     }
 
     //查询三消是否正在显示
@@ -419,9 +417,9 @@ public class Logic : MonoBehaviour {
                 Debug.Log("typeRange value is dangerous, should not be less than 4");
                 value = 4;
             }
-            else if(value > 7){
+            else if(value > (int)BlockType.BT_BLOCK_INVALID){
                 Debug.Log("typeRange value is dangerous, should not be more than BlockType.BT_BLOCK_INVALID");
-                value = 7;
+                value = (int)BlockType.BT_BLOCK_INVALID;
             }
 
             _typeRange = value;
@@ -455,13 +453,12 @@ public class Logic : MonoBehaviour {
     private void CreateInitialBlocks() {
         CreateBlockMatrix ();
         foreach (KeyValuePair<int, Block> kvp in _blocksSheet){
-            Block block = kvp.Value;
-            Destroy( block.gameObject);
+            Destroy( kvp.Value.gameObject);
         }
 
         _blocksSheet.Clear ();
-        for (int y = 1; y <= 9; y++) {
-            for (int x = 1; x <= 8; x++) {
+        for (int y = 1; y <= _rowMax; y++) {
+            for (int x = 1; x <= _columnMax; x++) {
                 BlockType blockType = GetTypeInMatrixWithPos (x, y);
                 Block block = CreateBlock (new Vector2 (x, y), blockType);
                 SetBlockSheet (block.blockID, block);
@@ -552,7 +549,7 @@ public class Logic : MonoBehaviour {
     /// kept. Extra entries beyond 72 are never read.
     /// </summary>
     public void RecoverBoard(List<int> board){
-        if(board.Count < 72){
+        if(board.Count < _rowMax * _columnMax){
             return;
         }
 
@@ -583,7 +580,7 @@ public class Logic : MonoBehaviour {
     /// BT_BLOCK_INVALID for both accepts any colour on the first try.
     /// </summary>
     private BlockType BlockTypeRandom(BlockType leftType, BlockType belowType) {
-        BlockType blockType = (BlockType)(UnityEngine.Random.Range ((int)BlockType.BT_BLOCK_RED, 7)); // 7 => BT_BLOCK_INVALID
+        BlockType blockType = (BlockType)(UnityEngine.Random.Range ((int)BlockType.BT_BLOCK_RED, (int)BlockType.BT_BLOCK_INVALID));
         if (leftType == blockType || belowType == blockType) {
             blockType = BlockTypeRandom (leftType, belowType);
         }
@@ -632,50 +629,50 @@ public class Logic : MonoBehaviour {
 
     private GameObject CreateBlockPrefab(BlockType blockType, Vector2 pos) {
         GameObject blockObject;
-        string type = string.Empty;
+        string prefabPath = string.Empty;
         switch (blockType) {
         case BlockType.BT_BLOCK_BLUE:
-            type = "prefabs/triple_game/BlockBlue";
+            prefabPath = "prefabs/triple_game/BlockBlue";
             break;
         case BlockType.BT_BLOCK_GREEN:
-            type = "prefabs/triple_game/BlockGreen";
+            prefabPath = "prefabs/triple_game/BlockGreen";
             break;
         case BlockType.BT_BLOCK_LIGHTBLUE:
-            type = "prefabs/triple_game/BlockLightBlue";
+            prefabPath = "prefabs/triple_game/BlockLightBlue";
             break;
         case BlockType.BT_BLOCK_PURPLE:
-            type = "prefabs/triple_game/BlockPurple";
+            prefabPath = "prefabs/triple_game/BlockPurple";
             break;
         case BlockType.BT_BLOCK_RED:
-            type = "prefabs/triple_game/BlockRed";
+            prefabPath = "prefabs/triple_game/BlockRed";
             break;
         case BlockType.BT_BLOCK_YELLOW:
-            type = "prefabs/triple_game/BlockYellow";
+            prefabPath = "prefabs/triple_game/BlockYellow";
             break;
         case BlockType.BT_BLOCK_CROSS_H:
-            type = "prefabs/triple_game/BlockCross";
+            prefabPath = "prefabs/triple_game/BlockCross";
             break;
         case BlockType.BT_BLOCK_CROSS_V:
-            type = "prefabs/triple_game/BlockCross";
+            prefabPath = "prefabs/triple_game/BlockCross";
             break;
         case BlockType.BT_BLOCK_COLOR:
-            type = "prefabs/triple_game/BlockRainbow";
+            prefabPath = "prefabs/triple_game/BlockRainbow";
             break;
         case BlockType.BT_BLOCK_BOOM:
-            type = "prefabs/triple_game/BlockBoom";
+            prefabPath = "prefabs/triple_game/BlockBoom";
             break;
         case BlockType.BT_BLOCK_FLOWER:
-            type = "prefabs/triple_game/flower";
+            prefabPath = "prefabs/triple_game/flower";
             break;
         case BlockType.BT_BLOCK_RAINBOW:
-            type = "prefabs/triple_game/rainbow";
+            prefabPath = "prefabs/triple_game/rainbow";
             break;
         default:
-            type = "prefabs/triple_game/BlockBlack";
+            prefabPath = "prefabs/triple_game/BlockBlack";
             break;
         }
 
-        blockObject = Instantiate (Resources.Load (type)) as GameObject;
+        blockObject = Instantiate (Resources.Load (prefabPath)) as GameObject;
         blockObject.transform.SetParent (transform);
         blockObject.transform.localPosition = CalculatePositonWithPos (pos);
         blockObject.transform.rotation = _myCamera.transform.rotation;
@@ -691,7 +688,6 @@ public class Logic : MonoBehaviour {
         }
 
         for (int i = 0; i < posList.Count; i++) {
-            var pos = posList [i];
             var block = GetBlockWithPos (posList [i]);
             if (block == null) {
                 continue;
@@ -699,7 +695,7 @@ public class Logic : MonoBehaviour {
             var obj = Instantiate (Resources.Load ("effects/kuang/kuang-prefab")) as GameObject;
             obj.transform.parent = block.transform;
             obj.transform.localScale = new Vector3 (0.25f, 0.25f, 0.25f);
-            obj.transform.localPosition = new Vector3 (0f, 0.083f, _crossInterval);
+            obj.transform.localPosition = new Vector3 (0f, 0.083f, 0.1f);
             obj.transform.localEulerAngles = new Vector3 (0f, 0f, 0f);
             obj.SetActive (false);
             _movetipsList.Add (obj);
@@ -1022,8 +1018,8 @@ public class Logic : MonoBehaviour {
                             // This parses the number following the block name prefix as the
                             // block's index for the tutorial check. It assumes the name has no
                             // other text.
-                            var tempIndex = System.Convert.ToInt32 (block.name.Replace (_blockNameFMT, string.Empty));
-                            if (_newbieGuide.CheckGuideType (NewbieType.NT_ONESTEP) && _newbieGuide.CheckBlockIndex (tempIndex)) {
+                            var blockIndex = System.Convert.ToInt32 (block.name.Replace (_blockNameFMT, string.Empty));
+                            if (_newbieGuide.CheckGuideType (NewbieType.NT_ONESTEP) && _newbieGuide.CheckBlockIndex (blockIndex)) {
                                 _selectedBlock = newSelectedBlock;
                                 _clickDownPos = Input.mousePosition;
                                 _selectedBlock.PlaySelectedEffect ();
@@ -1176,9 +1172,9 @@ public class Logic : MonoBehaviour {
 
         PrintBlockTypeMatrix ("移动");
 
-        List <Vector2> roundList = new List<Vector2> ();
-        roundList.Add (block1.pos);
-        roundList.Add (block2.pos);
+        List <Vector2> swappedPosList = new List<Vector2> ();
+        swappedPosList.Add (block1.pos);
+        swappedPosList.Add (block2.pos);
 
         SpecialBlockList specialList = new SpecialBlockList ();
         EliminateList eliminateList = new EliminateList ();
@@ -1203,7 +1199,7 @@ public class Logic : MonoBehaviour {
             GetSpecialEliminateList (colorPos, ref eliminateList, ref specialList, block1);
         } else {
             EliminateList initialList = new EliminateList ();
-            foreach (var item in roundList) {
+            foreach (var item in swappedPosList) {
                 initialList.Add (item);
             }
             delayTime = GetEliminateList (initialList, ref eliminateList, ref specialList);
@@ -1490,22 +1486,22 @@ public class Logic : MonoBehaviour {
         // first and merged with the current list. The method then re-enters with the combined set,
         // so everything clears in one pass.
         if (_eliminateQueue.Count () != 0) {
-            EliminateList mflist = new EliminateList ();
-            SpecialBlockList mfSpelList = new SpecialBlockList ();
-            EliminateList mfInitialList = new EliminateList ();
+            EliminateList mergedList = new EliminateList ();
+            SpecialBlockList mergedSpecialList = new SpecialBlockList ();
+            EliminateList queuedList = new EliminateList ();
 
             foreach (var item in _eliminateQueue.list) {
-                mfInitialList.Add (item.pos, item.delay, item.type);
+                queuedList.Add (item.pos, item.delay, item.type);
             }
 
-            mflist.Add (eliminateList);
-            mfSpelList.Add (specialList);
+            mergedList.Add (eliminateList);
+            mergedSpecialList.Add (specialList);
 
             // isCheck false skips line detection. Each queued position is expanded only as a
             // special trigger.
-            GetEliminateList (mfInitialList, ref mflist, ref mfSpelList, false);
+            GetEliminateList (queuedList, ref mergedList, ref mergedSpecialList, false);
             _eliminateQueue.Clear ();
-            Eliminate (mflist, mfSpelList);
+            Eliminate (mergedList, mergedSpecialList);
         }
         else{
 
@@ -1560,13 +1556,13 @@ public class Logic : MonoBehaviour {
     /// </summary>
     private void Drop(EliminateList eliminateList) {
 
-        List <int> horisList = new List <int> ();
-        foreach (var pair in eliminateList.list) {
-            int x = (int)pair.pos.x;
+        List <int> columnList = new List <int> ();
+        foreach (var eliPos in eliminateList.list) {
+            int x = (int)eliPos.pos.x;
 
             //横坐标不重复
-            if (!horisList.Contains (x)) {
-                horisList.Add (x);
+            if (!columnList.Contains (x)) {
+                columnList.Add (x);
             }
         }
         //横坐标每个影响到的元素进行dorp
@@ -1577,7 +1573,7 @@ public class Logic : MonoBehaviour {
         // consumed in order across the whole drop.
         int blockNum = 1;
 
-        foreach (var item in horisList) {
+        foreach (var item in columnList) {
             float delay = StartDrop(item, ref dropCheckList, ref blockNum);
             if (delayTime < delay) {
                 delayTime = delay;
@@ -1634,10 +1630,10 @@ public class Logic : MonoBehaviour {
     /// loop it equals the number of new blocks needed.
     /// </summary>
     private float StartDrop(int x, ref EliminateList dropCheckList, ref int blockNum) {
-        int dropTimes = 9;
+        int dropTimes = _rowMax;
 
         int dropped = 0;
-        for (int y = 1; y <= 9; y++) {
+        for (int y = 1; y <= _rowMax; y++) {
             Block block = GetBlockWithPos (x, y);
             if (block == null) {
                 continue;
@@ -1646,7 +1642,7 @@ public class Logic : MonoBehaviour {
             if (dropCount > 0) {
                 // A block already queued for a later clear carries its queue entry to the cell it
                 // lands in.
-                bool hasPosTmp = _eliminateQueue.CheckListContains(block.pos);
+                bool isQueued = _eliminateQueue.CheckListContains(block.pos);
 
                 Vector2 oldPos = block.pos;
                 // The old cell is cleared before the new ID is set, so the vacated cell reads
@@ -1655,7 +1651,7 @@ public class Logic : MonoBehaviour {
                 int newID = CalculateBlockID(block.pos.x, block.pos.y - dropCount);
                 SetData(block, newID);
 
-                if(hasPosTmp){
+                if(isQueued){
                     _eliminateQueue.SetChangedPos(oldPos, block.pos);
                 }
 
@@ -1669,22 +1665,22 @@ public class Logic : MonoBehaviour {
 
         //依次补充上去f1 f2 f3 （f3先下落
         for (int y = 1; y <= dropTimes; y++) {
-            var initalPos = new Vector2 (x, 9 + y);
+            var spawnPos = new Vector2 (x, _rowMax + y);
             BlockType type = (BlockType)UnityEngine.Random.Range ((int)BlockType.BT_BLOCK_RED, _typeRange);
             
 
             //如果处于新手引导的0步中第1次消除，并且是放鱼的那次消除
             if(_newbieGuide.CheckGuideStatus() && _newbieGuide.CheckGuideType(NewbieType.NT_ONESTEP)){
-                var typeTmp = _newbieGuide.GetNewBlockType(blockNum);
+                var guideType = _newbieGuide.GetNewBlockType(blockNum);
                 // Only a scripted tutorial colour within the real colour range replaces the random
                 // one. Out-of-range entries leave the random colour and do not advance blockNum.
-                if ((int)typeTmp > (int)BlockType.BT_EMPTY && (int)typeTmp < (int)BlockType.BT_BLOCK_INVALID){
-                    type = typeTmp;
+                if (guideType > BlockType.BT_EMPTY && guideType < BlockType.BT_BLOCK_INVALID){
+                    type = guideType;
                     blockNum+=1;
                 }
             }
 
-            var block = CreateBlock (initalPos, type).GetComponent<Block>();
+            var block = CreateBlock (spawnPos, type).GetComponent<Block>();
 
             var newBlockID = CalculateBlockID(block.pos.x, block.pos.y - dropTimes);
 
@@ -1716,8 +1712,8 @@ public class Logic : MonoBehaviour {
         var firstEliPos = new EliminatePos (first);
         var secondEliPos = new EliminatePos (second);
 
-        List <Vector2> cancelIgnoreList = new List <Vector2> ();
-        EliminateList mfList = new EliminateList ();
+        List <Vector2> ignorePosList = new List <Vector2> ();
+        EliminateList hitList = new EliminateList ();
 
         // Two line specials merge into a full row and column clear from the first cell. The second
         // special is demoted to normal so that it does not fire a second time.
@@ -1725,15 +1721,15 @@ public class Logic : MonoBehaviour {
             secondBlock.specialType >= SpecialBlockType.SBT_CROSS_H && secondBlock.specialType <= SpecialBlockType.SBT_CROSS_V) {
             // 横竖加强
 
-            cancelIgnoreList.Add (firstEliPos.pos);
+            ignorePosList.Add (firstEliPos.pos);
 
             firstBlock.specialType = SpecialBlockType.SBT_CROSS;
             secondBlock.specialType = SpecialBlockType.SBT_NORMAL;
             SetData (secondBlock, secondBlock.blockID);
 
 
-            GetEliminateListByHori (firstEliPos, eliminateList, ref mfList, cancelIgnoreList);
-            GetEliminateListByVer (firstEliPos, eliminateList, ref mfList, cancelIgnoreList);
+            GetEliminateListByHori (firstEliPos, eliminateList, ref hitList, ignorePosList);
+            GetEliminateListByVer (firstEliPos, eliminateList, ref hitList, ignorePosList);
             eliminateList.Add (firstEliPos.pos);
         } else if (firstBlock.specialType == SpecialBlockType.SBT_BOOM_FIRST_3 && (secondBlock.specialType == SpecialBlockType.SBT_CROSS_V || secondBlock.specialType == SpecialBlockType.SBT_CROSS_H) ||
             (firstBlock.specialType == SpecialBlockType.SBT_CROSS_V || firstBlock.specialType == SpecialBlockType.SBT_CROSS_H) && secondBlock.specialType == SpecialBlockType.SBT_BOOM_FIRST_3) {
@@ -1741,29 +1737,29 @@ public class Logic : MonoBehaviour {
 
             EliminateList hoList = new EliminateList ();
             for (int i = 0; i < 3; i++) {
-                Vector2 EIPos = new Vector2 ((int)first.x, (int)first.y + i - 1);
-                if (IsPosInMatrix (EIPos) && !cancelIgnoreList.Contains (EIPos) && EIPos != first) {
-                    hoList.Add (EIPos);
+                Vector2 neighborPos = new Vector2 ((int)first.x, (int)first.y + i - 1);
+                if (IsPosInMatrix (neighborPos) && !ignorePosList.Contains (neighborPos) && neighborPos != first) {
+                    hoList.Add (neighborPos);
                 }
             }
             EliminateList veList = new EliminateList ();
             for (int i = 0; i < 3; i++) {
-                Vector2 EIPos = new Vector2 ((int)first.x + i - 1, (int)first.y);
-                if (IsPosInMatrix (EIPos) && !cancelIgnoreList.Contains (EIPos) && EIPos != first) {
-                    veList.Add (EIPos);
+                Vector2 neighborPos = new Vector2 ((int)first.x + i - 1, (int)first.y);
+                if (IsPosInMatrix (neighborPos) && !ignorePosList.Contains (neighborPos) && neighborPos != first) {
+                    veList.Add (neighborPos);
                 }
             }
 
             for (int i = 0; i < hoList.Count (); i++) {
-                GetEliminateListByHori (hoList.list [i], eliminateList, ref mfList, cancelIgnoreList);
+                GetEliminateListByHori (hoList.list [i], eliminateList, ref hitList, ignorePosList);
             }
 
             for (int i = 0; i < veList.Count (); i++) {
-                GetEliminateListByVer (veList.list [i], eliminateList, ref mfList, cancelIgnoreList);
+                GetEliminateListByVer (veList.list [i], eliminateList, ref hitList, ignorePosList);
             }
 
-            GetEliminateListByHori (firstEliPos, eliminateList, ref mfList, cancelIgnoreList);
-            GetEliminateListByVer (firstEliPos, eliminateList, ref mfList, cancelIgnoreList);
+            GetEliminateListByHori (firstEliPos, eliminateList, ref hitList, ignorePosList);
+            GetEliminateListByVer (firstEliPos, eliminateList, ref hitList, ignorePosList);
 
             firstBlock.specialType = SpecialBlockType.SBT_CROSS_T;
             SetData (firstBlock, firstBlock.blockID);
@@ -1774,11 +1770,11 @@ public class Logic : MonoBehaviour {
             eliminateList.Add (second);
         } else if (firstBlock.specialType == SpecialBlockType.SBT_BOOM_FIRST_3 && secondBlock.specialType == SpecialBlockType.SBT_BOOM_FIRST_3) {
             //大范围爆炸, 所有消除
-            cancelIgnoreList.Add (first);
-            cancelIgnoreList.Add (second);
+            ignorePosList.Add (first);
+            ignorePosList.Add (second);
 
-            GetEliminateListByBoom (firstEliPos, eliminateList, ref mfList, ref specialList, SpecialBlockType.SBT_BOOM_FIRST_5, cancelIgnoreList);
-            GetEliminateListByBoom (secondEliPos, eliminateList, ref mfList, ref specialList, SpecialBlockType.SBT_BOOM_FIRST_5, cancelIgnoreList);
+            GetEliminateListByBoom (firstEliPos, eliminateList, ref hitList, ref specialList, SpecialBlockType.SBT_BOOM_FIRST_5, ignorePosList);
+            GetEliminateListByBoom (secondEliPos, eliminateList, ref hitList, ref specialList, SpecialBlockType.SBT_BOOM_FIRST_5, ignorePosList);
 
             firstBlock.specialType = SpecialBlockType.SBT_BOOM_FIRST_5;
             SetData (firstBlock, firstBlock.blockID);
@@ -1793,12 +1789,12 @@ public class Logic : MonoBehaviour {
             //小范围爆炸 合成 同色爆炸
             if (firstBlock.blockType != BlockType.BT_BLOCK_COLOR) {
                 eliminateList.Add (second);
-                GetColorEliminateWithBoom (second, firstBlock, ref mfList, ref specialList);
+                GetColorEliminateWithBoom (second, firstBlock, ref hitList, ref specialList);
                 secondBlock.specialType = SpecialBlockType.SBT_NORMAL;
                 SetData (secondBlock, secondBlock.blockID);
             } else {
                 eliminateList.Add (first);
-                GetColorEliminateWithBoom (first, secondBlock, ref mfList, ref specialList);
+                GetColorEliminateWithBoom (first, secondBlock, ref hitList, ref specialList);
                 firstBlock.specialType = SpecialBlockType.SBT_NORMAL;
                 SetData (firstBlock, firstBlock.blockID);
             }
@@ -1841,9 +1837,9 @@ public class Logic : MonoBehaviour {
 
         // Specials caught in the combo's blast are chained. Each one triggers its own effect
         // through GetSpecialEliminateList.
-        eliminateList.Add (mfList);
+        eliminateList.Add (hitList);
 
-        foreach (var item in mfList.specialList) {
+        foreach (var item in hitList.specialList) {
             Block block = GetBlockWithPos (item.pos);
             if (block == null) {
             } else {
@@ -1866,26 +1862,26 @@ public class Logic : MonoBehaviour {
             return;
         }
 
-        EliminateList mfList = new EliminateList ();
+        EliminateList hitList = new EliminateList ();
         if (block.specialType == SpecialBlockType.SBT_BOOM_FIRST_3 || block.specialType == SpecialBlockType.SBT_BOOM_SECOND_3) {
-            GetEliminateListByBoom (specialPos, eliminateList, ref mfList, ref specialList);
+            GetEliminateListByBoom (specialPos, eliminateList, ref hitList, ref specialList);
             eliminateList.Add (specialPos.pos, specialPos.delay);
         } else if (block.specialType == SpecialBlockType.SBT_BOOM_FIRST_5 || block.specialType == SpecialBlockType.SBT_BOOM_SECOND_5) {
-            GetEliminateListByBoom (specialPos, eliminateList, ref mfList, ref specialList, SpecialBlockType.SBT_BOOM_FIRST_5);
+            GetEliminateListByBoom (specialPos, eliminateList, ref hitList, ref specialList, SpecialBlockType.SBT_BOOM_FIRST_5);
             eliminateList.Add (specialPos.pos, specialPos.delay);
         } else if (block.specialType == SpecialBlockType.SBT_CROSS_H) {
-            GetEliminateListByHori (specialPos, eliminateList, ref mfList);
+            GetEliminateListByHori (specialPos, eliminateList, ref hitList);
             eliminateList.Add (specialPos.pos, specialPos.delay);
         } else if (block.specialType == SpecialBlockType.SBT_CROSS_V) {
-            GetEliminateListByVer (specialPos, eliminateList, ref mfList);
+            GetEliminateListByVer (specialPos, eliminateList, ref hitList);
             eliminateList.Add (specialPos.pos, specialPos.delay);
         } else if (block.specialType == SpecialBlockType.SBT_COLOR) {
-            GetEliminateListByColor (specialPos, eliminateList, ref mfList, color);
+            GetEliminateListByColor (specialPos, eliminateList, ref hitList, color);
             eliminateList.Add (specialPos.pos, specialPos.delay);
         }
 
-        eliminateList.Add (mfList);
-        foreach (var item in mfList.specialList) {
+        eliminateList.Add (hitList);
+        foreach (var item in hitList.specialList) {
             Block speBlock = GetBlockWithPos (item.pos);
             if (speBlock == null) {
             } else {
@@ -2058,7 +2054,7 @@ public class Logic : MonoBehaviour {
         
         // A first-stage bomb leaves a second-stage bomb of the same colour in its cell. An
         // existing pending special at that cell is overwritten rather than duplicated.
-        bool ifHasPos = false;
+        bool hasPos = false;
         foreach (var item in specialList.list) {
             if (item.pos == boomPos.pos) {
                 item.blockType = block.blockType;
@@ -2067,11 +2063,11 @@ public class Logic : MonoBehaviour {
                 }else if (boomType == SpecialBlockType.SBT_BOOM_FIRST_5) {
                     item.specialType = SpecialBlockType.SBT_BOOM_SECOND_5;
                 }
-                ifHasPos = true;
+                hasPos = true;
             }
         }
 
-        if (!ifHasPos) {
+        if (!hasPos) {
             if (boomType == SpecialBlockType.SBT_BOOM_FIRST_3) {
                 specialList.Add (boomPos.pos, block.blockType, SpecialBlockType.SBT_BOOM_SECOND_3);
             }else if (boomType == SpecialBlockType.SBT_BOOM_FIRST_5) {
@@ -2093,14 +2089,14 @@ public class Logic : MonoBehaviour {
 
         BlockType type;
         if (color == null) {
-            type = (BlockType)UnityEngine.Random.Range ((int)BlockType.BT_BLOCK_RED, 7);
+            type = (BlockType)UnityEngine.Random.Range ((int)BlockType.BT_BLOCK_RED, (int)BlockType.BT_BLOCK_INVALID);
         } else {
             type = color.blockType;
         }
 
         int index = 0;
-        for (int y = 1; y <= 9; y++) {
-            for (int x = 1; x <= 8; x++) {
+        for (int y = 1; y <= _rowMax; y++) {
+            for (int x = 1; x <= _columnMax; x++) {
                 Vector2 newPos = new Vector2 (x, y);
                 Block newBlock = GetBlockWithPos (newPos);
                 if (newBlock != null && newBlock.blockType == type) {
@@ -2131,14 +2127,14 @@ public class Logic : MonoBehaviour {
         
         BlockType type;
         if (color == null) {
-            type = (BlockType)UnityEngine.Random.Range ((int)BlockType.BT_BLOCK_RED, 7);
+            type = (BlockType)UnityEngine.Random.Range ((int)BlockType.BT_BLOCK_RED, (int)BlockType.BT_BLOCK_INVALID);
         } else {
             type = color.blockType;
         }
         
         int index = 0;
-        for (int y = 1; y <= 9; y++) {
-            for (int x = 1; x <= 8; x++) {
+        for (int y = 1; y <= _rowMax; y++) {
+            for (int x = 1; x <= _columnMax; x++) {
                 Vector2 newPos = new Vector2 (x, y);
                 Block newBlock = GetBlockWithPos (newPos);
                 if (newBlock != null && newBlock.blockType == type && !eliminateList.CheckListContains (newPos)) {
@@ -2173,7 +2169,7 @@ public class Logic : MonoBehaviour {
 
         int index = 0;
         // With i up to 8, the rings reach any cell on the 8 × 9 board from any starting cell.
-        for (int i = 1; i < 9 || i < 8; i++) {
+        for (int i = 1; i < _rowMax || i < _columnMax; i++) {
             for (int x = (int)pos.x - i; x <= (int)pos.x + i; x++) {
                 for (int y = (int)pos.y - i; y <= (int)pos.y + i; y++) {
                     Vector2 newPos = new Vector2 (x, y);
@@ -2208,14 +2204,14 @@ public class Logic : MonoBehaviour {
 
         BlockType type;
         if (color == null) {
-            type = (BlockType)UnityEngine.Random.Range ((int)BlockType.BT_BLOCK_RED, 7);
+            type = (BlockType)UnityEngine.Random.Range ((int)BlockType.BT_BLOCK_RED, (int)BlockType.BT_BLOCK_INVALID);
         } else {
             type = color.blockType;
         }
 
         int index = 0;
-        for (int y = 1; y <= 9; y++) {
-            for (int x = 1; x <= 8; x++) {
+        for (int y = 1; y <= _rowMax; y++) {
+            for (int x = 1; x <= _columnMax; x++) {
                 Vector2 newPos = new Vector2 (x, y);
                 Block newBlock = GetBlockWithPos (newPos);
                 if (newBlock != null && newBlock.blockType == type && !oldList.CheckListContains (newPos) && !_eliminateQueue.CheckListContains(newPos)) {
@@ -2242,21 +2238,20 @@ public class Logic : MonoBehaviour {
     /// position is only fired as a special trigger.
     /// </summary>
     private float GetEliminateList(EliminateList checkPosList, ref EliminateList eliminateList, ref SpecialBlockList specialBlockList, bool isCheck = true) {
-        SpecialBlockList specialList = new SpecialBlockList ();
         List<SpecialBlockWithBlocks> dropSpeblockList = new List<SpecialBlockWithBlocks> ();
         float delayTime = 0;
         foreach (var pos in checkPosList.list) {
-            Vector2 vectorGo = pos.pos;
+            Vector2 checkPos = pos.pos;
 
             EliminateList checkList = new EliminateList ();
-            Block block = GetBlockWithPos (vectorGo);
+            Block block = GetBlockWithPos (checkPos);
             if (block == null) {
                 continue;
             }
-            if (isCheck && FindEliminateList (vectorGo, ref checkList, ref specialBlockList, ref dropSpeblockList)) {
+            if (isCheck && FindEliminateList (checkPos, ref checkList, ref specialBlockList, ref dropSpeblockList)) {
                 foreach (var eliPos in checkList.specialList) {
-                    Block mylistblock = GetBlockWithPos (eliPos.pos);
-                    if (mylistblock == null) {
+                    Block specialBlock = GetBlockWithPos (eliPos.pos);
+                    if (specialBlock == null) {
                         continue;
                     } else {
                         // Specials already in the list have been expanded, so they are not
@@ -2365,30 +2360,30 @@ public class Logic : MonoBehaviour {
             return;
         }
 
-        EliminateList hori = new EliminateList ();
-        FindSameTypeByDir(EliminateDirection.ED_LEFT, block.blockType, GetNeighborPos(pos, EliminateDirection.ED_LEFT), ref hori);
-        EliminateList hoId = new EliminateList ();
-        FindSameTypeByDir(EliminateDirection.ED_RIGHT, block.blockType, GetNeighborPos(pos, EliminateDirection.ED_RIGHT), ref hoId);
+        EliminateList leftList = new EliminateList ();
+        FindSameTypeByDir(EliminateDirection.ED_LEFT, block.blockType, GetNeighborPos(pos, EliminateDirection.ED_LEFT), ref leftList);
+        EliminateList rightList = new EliminateList ();
+        FindSameTypeByDir(EliminateDirection.ED_RIGHT, block.blockType, GetNeighborPos(pos, EliminateDirection.ED_RIGHT), ref rightList);
         
-        EliminateList vert = new EliminateList ();
-        FindSameTypeByDir(EliminateDirection.ED_UP, block.blockType, GetNeighborPos(pos, EliminateDirection.ED_UP), ref vert);
-        EliminateList veId = new EliminateList ();
-        FindSameTypeByDir(EliminateDirection.ED_DOWN, block.blockType, GetNeighborPos(pos, EliminateDirection.ED_DOWN), ref veId);
+        EliminateList upList = new EliminateList ();
+        FindSameTypeByDir(EliminateDirection.ED_UP, block.blockType, GetNeighborPos(pos, EliminateDirection.ED_UP), ref upList);
+        EliminateList downList = new EliminateList ();
+        FindSameTypeByDir(EliminateDirection.ED_DOWN, block.blockType, GetNeighborPos(pos, EliminateDirection.ED_DOWN), ref downList);
 
 
-        if (hori.Count () + hoId.Count () > 1) {
-            foreach (var item in hori.list) {
+        if (leftList.Count () + rightList.Count () > 1) {
+            foreach (var item in leftList.list) {
                 list.Add (item.pos);
             }
-            foreach (var item in hoId.list) {
+            foreach (var item in rightList.list) {
                 list.Add (item.pos);
             }
         }
-        if (vert.Count () + veId.Count () > 1) {
-            foreach (var item in vert.list) {
+        if (upList.Count () + downList.Count () > 1) {
+            foreach (var item in upList.list) {
                 list.Add (item.pos);
             }
-            foreach (var item in veId.list) {
+            foreach (var item in downList.list) {
                 list.Add (item.pos);
             }
         }
@@ -2408,38 +2403,38 @@ public class Logic : MonoBehaviour {
         if (block == null) {
             return;
         }
-        EliminateList hori = new EliminateList ();
-        FindSameTypeByDir(EliminateDirection.ED_LEFT, block.blockType, GetNeighborPos(pos, EliminateDirection.ED_LEFT), ref hori);
-        EliminateList hoId = new EliminateList ();
-        FindSameTypeByDir(EliminateDirection.ED_RIGHT, block.blockType, GetNeighborPos(pos, EliminateDirection.ED_RIGHT), ref hoId);
+        EliminateList leftList = new EliminateList ();
+        FindSameTypeByDir(EliminateDirection.ED_LEFT, block.blockType, GetNeighborPos(pos, EliminateDirection.ED_LEFT), ref leftList);
+        EliminateList rightList = new EliminateList ();
+        FindSameTypeByDir(EliminateDirection.ED_RIGHT, block.blockType, GetNeighborPos(pos, EliminateDirection.ED_RIGHT), ref rightList);
         
-        EliminateList vert = new EliminateList ();
-        FindSameTypeByDir(EliminateDirection.ED_UP, block.blockType, GetNeighborPos(pos, EliminateDirection.ED_UP), ref vert);
-        EliminateList veId = new EliminateList ();
-        FindSameTypeByDir(EliminateDirection.ED_DOWN, block.blockType, GetNeighborPos(pos, EliminateDirection.ED_DOWN), ref veId);
+        EliminateList upList = new EliminateList ();
+        FindSameTypeByDir(EliminateDirection.ED_UP, block.blockType, GetNeighborPos(pos, EliminateDirection.ED_UP), ref upList);
+        EliminateList downList = new EliminateList ();
+        FindSameTypeByDir(EliminateDirection.ED_DOWN, block.blockType, GetNeighborPos(pos, EliminateDirection.ED_DOWN), ref downList);
 
-        if (!specialList.CheckListContains(pos) && hori.Count () + hoId.Count () > 3) {
+        if (!specialList.CheckListContains(pos) && leftList.Count () + rightList.Count () > 3) {
             specialList.Add (pos, BlockType.BT_BLOCK_COLOR, SpecialBlockType.SBT_COLOR);
-            ignoreList.AddRange (hori.GetAllPosByList ());
-            ignoreList.AddRange (hoId.GetAllPosByList ());
-        } else if (!specialList.CheckListContains(pos) && vert.Count () + veId.Count () > 3) {
+            ignoreList.AddRange (leftList.GetAllPosByList ());
+            ignoreList.AddRange (rightList.GetAllPosByList ());
+        } else if (!specialList.CheckListContains(pos) && upList.Count () + downList.Count () > 3) {
             specialList.Add (pos, BlockType.BT_BLOCK_COLOR, SpecialBlockType.SBT_COLOR);
-            ignoreList.AddRange (vert.GetAllPosByList ());
-            ignoreList.AddRange (veId.GetAllPosByList ());
-        } else if (!specialList.CheckListContains(pos) && hori.Count () + hoId.Count () > 1 && vert.Count () + veId.Count () > 1) {
+            ignoreList.AddRange (upList.GetAllPosByList ());
+            ignoreList.AddRange (downList.GetAllPosByList ());
+        } else if (!specialList.CheckListContains(pos) && leftList.Count () + rightList.Count () > 1 && upList.Count () + downList.Count () > 1) {
             specialList.Add (pos, block.blockType, SpecialBlockType.SBT_BOOM_FIRST_3);
-            ignoreList.AddRange (hori.GetAllPosByList ());
-            ignoreList.AddRange (hoId.GetAllPosByList ());
-            ignoreList.AddRange (vert.GetAllPosByList ());
-            ignoreList.AddRange (veId.GetAllPosByList ());
-        } else if (!specialList.CheckListContains(pos) && hori.Count () + hoId.Count () > 2) {
+            ignoreList.AddRange (leftList.GetAllPosByList ());
+            ignoreList.AddRange (rightList.GetAllPosByList ());
+            ignoreList.AddRange (upList.GetAllPosByList ());
+            ignoreList.AddRange (downList.GetAllPosByList ());
+        } else if (!specialList.CheckListContains(pos) && leftList.Count () + rightList.Count () > 2) {
             specialList.Add (pos, block.blockType, SpecialBlockType.SBT_CROSS_V);
-            ignoreList.AddRange (hori.GetAllPosByList ());
-            ignoreList.AddRange (hoId.GetAllPosByList ());
-        } else if (!specialList.CheckListContains(pos) && vert.Count () + veId.Count () > 2) {
+            ignoreList.AddRange (leftList.GetAllPosByList ());
+            ignoreList.AddRange (rightList.GetAllPosByList ());
+        } else if (!specialList.CheckListContains(pos) && upList.Count () + downList.Count () > 2) {
             specialList.Add (pos, block.blockType, SpecialBlockType.SBT_CROSS_H);
-            ignoreList.AddRange (vert.GetAllPosByList ());
-            ignoreList.AddRange (veId.GetAllPosByList ());
+            ignoreList.AddRange (upList.GetAllPosByList ());
+            ignoreList.AddRange (downList.GetAllPosByList ());
         }
     }
 
@@ -2454,61 +2449,56 @@ public class Logic : MonoBehaviour {
             return false;
         }
 
-        EliminateList hori = new EliminateList ();
-        FindSameTypeByDir(EliminateDirection.ED_LEFT, block.blockType, GetNeighborPos(pos, EliminateDirection.ED_LEFT), ref hori);
-        EliminateList hoId = new EliminateList ();
-        FindSameTypeByDir(EliminateDirection.ED_RIGHT, block.blockType, GetNeighborPos(pos, EliminateDirection.ED_RIGHT), ref hoId);
+        EliminateList leftList = new EliminateList ();
+        FindSameTypeByDir(EliminateDirection.ED_LEFT, block.blockType, GetNeighborPos(pos, EliminateDirection.ED_LEFT), ref leftList);
+        EliminateList rightList = new EliminateList ();
+        FindSameTypeByDir(EliminateDirection.ED_RIGHT, block.blockType, GetNeighborPos(pos, EliminateDirection.ED_RIGHT), ref rightList);
         
-        EliminateList vert = new EliminateList ();
-        FindSameTypeByDir(EliminateDirection.ED_UP, block.blockType, GetNeighborPos(pos, EliminateDirection.ED_UP), ref vert);
-        EliminateList veId = new EliminateList ();
-        FindSameTypeByDir(EliminateDirection.ED_DOWN, block.blockType, GetNeighborPos(pos, EliminateDirection.ED_DOWN), ref veId);
+        EliminateList upList = new EliminateList ();
+        FindSameTypeByDir(EliminateDirection.ED_UP, block.blockType, GetNeighborPos(pos, EliminateDirection.ED_UP), ref upList);
+        EliminateList downList = new EliminateList ();
+        FindSameTypeByDir(EliminateDirection.ED_DOWN, block.blockType, GetNeighborPos(pos, EliminateDirection.ED_DOWN), ref downList);
 
-        if (!specialList.CheckListContains(pos) && hori.Count () + hoId.Count () > 3) {
+        if (!specialList.CheckListContains(pos) && leftList.Count () + rightList.Count () > 3) {
             specialList.Add (pos, BlockType.BT_BLOCK_COLOR, SpecialBlockType.SBT_COLOR);
-            List <Vector2> animList = new List <Vector2> ();
-            animList.AddRange (hori.GetAllPosByList ());
-            animList.AddRange (hoId.GetAllPosByList ());
-            var spePos = new SpecialBlockWithBlocks (pos, BlockType.BT_BLOCK_COLOR, SpecialBlockType.SBT_COLOR, animList);
-            speList.Add (spePos);
-        } else if (!specialList.CheckListContains(pos) && vert.Count () + veId.Count () > 3) {
+            List <Vector2> blockList = new List <Vector2> ();
+            blockList.AddRange (leftList.GetAllPosByList ());
+            blockList.AddRange (rightList.GetAllPosByList ());
+            speList.Add (new SpecialBlockWithBlocks (pos, BlockType.BT_BLOCK_COLOR, SpecialBlockType.SBT_COLOR, blockList));
+        } else if (!specialList.CheckListContains(pos) && upList.Count () + downList.Count () > 3) {
             specialList.Add (pos, BlockType.BT_BLOCK_COLOR, SpecialBlockType.SBT_COLOR);
-            List <Vector2> animList = new List <Vector2> ();
-            animList.AddRange (vert.GetAllPosByList ());
-            animList.AddRange (veId.GetAllPosByList ());
-            var spePos = new SpecialBlockWithBlocks (pos, BlockType.BT_BLOCK_COLOR, SpecialBlockType.SBT_COLOR, animList);
-            speList.Add (spePos);
-        } else if (!specialList.CheckListContains(pos) && hori.Count () + hoId.Count () > 1 && vert.Count () + veId.Count () > 1) {
+            List <Vector2> blockList = new List <Vector2> ();
+            blockList.AddRange (upList.GetAllPosByList ());
+            blockList.AddRange (downList.GetAllPosByList ());
+            speList.Add (new SpecialBlockWithBlocks (pos, BlockType.BT_BLOCK_COLOR, SpecialBlockType.SBT_COLOR, blockList));
+        } else if (!specialList.CheckListContains(pos) && leftList.Count () + rightList.Count () > 1 && upList.Count () + downList.Count () > 1) {
             specialList.Add (pos, block.blockType, SpecialBlockType.SBT_BOOM_FIRST_3);
-            List <Vector2> animList = new List <Vector2> ();
-            animList.AddRange (hori.GetAllPosByList ());
-            animList.AddRange (hoId.GetAllPosByList ());
-            animList.AddRange (vert.GetAllPosByList ());
-            animList.AddRange (veId.GetAllPosByList ());
-            var spePos = new SpecialBlockWithBlocks (pos, block.blockType, SpecialBlockType.SBT_BOOM_FIRST_3, animList);
-            speList.Add (spePos);
-        } else if (!specialList.CheckListContains(pos) && hori.Count () + hoId.Count () > 2) {
+            List <Vector2> blockList = new List <Vector2> ();
+            blockList.AddRange (leftList.GetAllPosByList ());
+            blockList.AddRange (rightList.GetAllPosByList ());
+            blockList.AddRange (upList.GetAllPosByList ());
+            blockList.AddRange (downList.GetAllPosByList ());
+            speList.Add (new SpecialBlockWithBlocks (pos, block.blockType, SpecialBlockType.SBT_BOOM_FIRST_3, blockList));
+        } else if (!specialList.CheckListContains(pos) && leftList.Count () + rightList.Count () > 2) {
             specialList.Add (pos, block.blockType, SpecialBlockType.SBT_CROSS_V);
-            List <Vector2> animList = new List <Vector2> ();
-            animList.AddRange (hori.GetAllPosByList ());
-            animList.AddRange (hoId.GetAllPosByList ());
-            var spePos = new SpecialBlockWithBlocks (pos, block.blockType, SpecialBlockType.SBT_CROSS_V, animList);
-            speList.Add (spePos);
-        } else if (!specialList.CheckListContains(pos) && vert.Count () + veId.Count () > 2) {
+            List <Vector2> blockList = new List <Vector2> ();
+            blockList.AddRange (leftList.GetAllPosByList ());
+            blockList.AddRange (rightList.GetAllPosByList ());
+            speList.Add (new SpecialBlockWithBlocks (pos, block.blockType, SpecialBlockType.SBT_CROSS_V, blockList));
+        } else if (!specialList.CheckListContains(pos) && upList.Count () + downList.Count () > 2) {
             specialList.Add (pos, block.blockType, SpecialBlockType.SBT_CROSS_H);
-            List <Vector2> animList = new List <Vector2> ();
-            animList.AddRange (vert.GetAllPosByList ());
-            animList.AddRange (veId.GetAllPosByList ());
-            var spePos = new SpecialBlockWithBlocks (pos, block.blockType, SpecialBlockType.SBT_CROSS_H, animList);
-            speList.Add (spePos);
+            List <Vector2> blockList = new List <Vector2> ();
+            blockList.AddRange (upList.GetAllPosByList ());
+            blockList.AddRange (downList.GetAllPosByList ());
+            speList.Add (new SpecialBlockWithBlocks (pos, block.blockType, SpecialBlockType.SBT_CROSS_H, blockList));
         }
-        if (hori.Count () + hoId.Count () > 1) {
-            eliminate.Add (hori);
-            eliminate.Add (hoId);
+        if (leftList.Count () + rightList.Count () > 1) {
+            eliminate.Add (leftList);
+            eliminate.Add (rightList);
         }
-        if (vert.Count () + veId.Count () > 1) {
-            eliminate.Add (vert);
-            eliminate.Add (veId);
+        if (upList.Count () + downList.Count () > 1) {
+            eliminate.Add (upList);
+            eliminate.Add (downList);
         }
         if (eliminate.Count () > 1) {
             eliminate.Add (pos, 0, EliminateType.ET_NORMAL);
@@ -2565,45 +2555,45 @@ public class Logic : MonoBehaviour {
     /// block.
     /// </summary>
     public Vector2 GetNeighborPos(Vector2 pos, string dir) {
-        Vector2 outNeighborPos = Vector2.zero;
+        Vector2 neighborPos = Vector2.zero;
         switch (dir) {
         case "left":
-            outNeighborPos = new Vector2 (pos.x - 1, pos.y);
+            neighborPos = new Vector2 (pos.x - 1, pos.y);
             break;
         case "right":
-            outNeighborPos = new Vector2 (pos.x + 1, pos.y);
+            neighborPos = new Vector2 (pos.x + 1, pos.y);
             break;
         case "above":
-            outNeighborPos = new Vector2 (pos.x, pos.y + 1);
+            neighborPos = new Vector2 (pos.x, pos.y + 1);
             break;
         case "below":
-            outNeighborPos = new Vector2 (pos.x, pos.y - 1);
+            neighborPos = new Vector2 (pos.x, pos.y - 1);
             break;
         default:
             break;
         }
-        return outNeighborPos;
+        return neighborPos;
     }
 
     public Vector2 GetNeighborPos(Vector2 pos, EliminateDirection dir) {
-        Vector2 outNeighborPos = Vector2.zero;
+        Vector2 neighborPos = Vector2.zero;
         switch (dir) {
         case EliminateDirection.ED_LEFT:
-            outNeighborPos = new Vector2 (pos.x - 1, pos.y);
+            neighborPos = new Vector2 (pos.x - 1, pos.y);
             break;
         case EliminateDirection.ED_RIGHT:
-            outNeighborPos = new Vector2 (pos.x + 1, pos.y);
+            neighborPos = new Vector2 (pos.x + 1, pos.y);
             break;
         case EliminateDirection.ED_UP:
-            outNeighborPos = new Vector2 (pos.x, pos.y + 1);
+            neighborPos = new Vector2 (pos.x, pos.y + 1);
             break;
         case EliminateDirection.ED_DOWN:
-            outNeighborPos = new Vector2 (pos.x, pos.y - 1);
+            neighborPos = new Vector2 (pos.x, pos.y - 1);
             break;
         default:
             break;
         }
-        return outNeighborPos;
+        return neighborPos;
     }
 
     public Block GetBlockWithPos(float x, float y) {
@@ -2643,7 +2633,7 @@ public class Logic : MonoBehaviour {
         return IsPosInMatrix ((int)pos.x, (int)pos.y);
     }
     public bool IsPosInMatrix(int x, int y) {
-        if (y < 1 || y > 9 || x < 1 || x > 8) {
+        if (y < 1 || y > _rowMax || x < 1 || x > _columnMax) {
             return false;
         }
         return true;
@@ -2701,7 +2691,7 @@ public class Logic : MonoBehaviour {
     /// </summary>
     public void PrintBlockTypeMatrix(string matrixInfo = "") {
         matrixInfo += "\n";
-        for (int y = 8; y >= 0; y--) {
+        for (int y = _rowMax - 1; y >= 0; y--) {
             for (int x = 0; x < _columnMax; x++) {
                 SpecialBlockType speType = SpecialBlockType.SBT_NORMAL;
                 // The board is the current game's (_curGame): Logic's own matrix and sheet are not
@@ -2846,7 +2836,7 @@ public class Logic : MonoBehaviour {
     /// multiplier. For example, at multiplier 3 one move costs 3 stamina.
     /// </summary>
     public void RequestGameStep(bool hasMissile) {
-        var score = _scorePerStep * 1;
+        var score = _scorePerStep;
         CallLuaUtil.GetInstance().RequestGameStep (_curGame.GetBoard(), score, _goldPerStep, hasMissile);
 
         CheckHelpStep(score);
@@ -2880,23 +2870,23 @@ public class Logic : MonoBehaviour {
     /// always matches Lua's result.
     /// </summary>
     public void ChangeStamina(int num) {
-        LuaTable playerInfo = _luaMgr.CallFunction("require", "ui.playerInfoUi")[0] as LuaTable;
-        LuaFunction addStamina = playerInfo["addStamina"] as LuaFunction;
+        LuaTable playerInfoUi = _luaMgr.CallFunction("require", "ui.playerInfoUi")[0] as LuaTable;
+        LuaFunction addStamina = playerInfoUi["addStamina"] as LuaFunction;
         addStamina.Call (num);
         _ui.RefreshStamina();
         _curStamina = Convert.ToInt32 (_playerInfo ["stamina"]);
     }
 
     public void ChangeGold(int num) {
-        LuaTable playerInfo = _luaMgr.CallFunction("require", "ui.playerInfoUi")[0] as LuaTable;
-        LuaFunction addGold = playerInfo["addGold"] as LuaFunction;
+        LuaTable playerInfoUi = _luaMgr.CallFunction("require", "ui.playerInfoUi")[0] as LuaTable;
+        LuaFunction addGold = playerInfoUi["addGold"] as LuaFunction;
         addGold.Call (num);
         _ui.RefreshGold();
     }
 
     public void ChangeDiamond(int num) {
-        LuaTable playerInfo = _luaMgr.CallFunction("require", "ui.playerInfoUi")[0] as LuaTable;
-        LuaFunction addDiamond = playerInfo["addDiamond"] as LuaFunction;
+        LuaTable playerInfoUi = _luaMgr.CallFunction("require", "ui.playerInfoUi")[0] as LuaTable;
+        LuaFunction addDiamond = playerInfoUi["addDiamond"] as LuaFunction;
         addDiamond.Call (num);
     }
 
@@ -3054,7 +3044,7 @@ public class Logic : MonoBehaviour {
         boxModel.transform.SetParent (this.transform);
         boxModel.transform.GetComponent<Animation> ().Play ("normal");
         boxModel.transform.localPosition = new Vector3 (0.611f, 1.447f, 0);
-        boxModel.transform.localScale = new Vector3 (0, _crossInterval, _crossInterval);
+        boxModel.transform.localScale = new Vector3 (0, 0.1f, 0.1f);
         boxModel.transform.name = _boxNameFMT + _boxIndex.ToString ();
 
         MonsterBox box = new MonsterBox (boxModel, _boxIndex.ToString (), count, BoxType.BT_MONSTER);
@@ -3075,7 +3065,7 @@ public class Logic : MonoBehaviour {
         boxModel.transform.SetParent (this.transform);
         boxModel.transform.GetComponent<Animation> ().Play ("down");
         boxModel.transform.localPosition = new Vector3 (0.611f, 1.447f, 0);
-        boxModel.transform.localScale = new Vector3 (0, _crossInterval, _crossInterval);
+        boxModel.transform.localScale = new Vector3 (0, 0.1f, 0.1f);
         boxModel.transform.name = _boxNameFMT + _boxIndex.ToString ();
         
         MonsterBox box = new MonsterBox (boxModel, _boxIndex.ToString (), count, type);
@@ -3089,7 +3079,7 @@ public class Logic : MonoBehaviour {
         // 0.205.
         int num = _boxQueue.Count-1>9 ? 9: _boxQueue.Count-1;
         var mySequences = DOTween.Sequence();
-        mySequences.Append(boxModel.transform.DOScaleX(_crossInterval,0.4f)) ;
+        mySequences.Append(boxModel.transform.DOScaleX(0.1f,0.4f)) ;
         mySequences.Append(boxModel.transform.DOLocalJump(new Vector3(offsetX[num],old.y,old.z),  0.3f,       1,    0.4f, false)                  );
         mySequences.AppendCallback(() =>{
             boxModel.transform.GetComponent<Animation>().Play("landing");
@@ -3526,8 +3516,8 @@ public class Logic : MonoBehaviour {
         }
         _curGame = _PVPGame;
         LoadBackground (Convert.ToInt32 (_playerInfo ["region"]));
-        List<int> _nullSeeds = new List<int> ();
-        _PVPGame.StartGame (_nullSeeds, this.transform);
+        List<int> emptyBoard = new List<int> ();
+        _PVPGame.StartGame (emptyBoard, this.transform);
 
         float delayTime = _PVPGame.ShowGameEffect ();
 
@@ -3755,7 +3745,7 @@ public class Logic : MonoBehaviour {
     }
 
     public void Shake() {
-        transform.DOPunchPosition (new Vector3 (0f, _crossInterval, 0f), 0.3f, 20);
+        transform.DOPunchPosition (new Vector3 (0f, 0.1f, 0f), 0.3f, 20);
     }
 
     private void ResetBoxAnimation() {
