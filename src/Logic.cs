@@ -1112,7 +1112,7 @@ public class Logic : MonoBehaviour {
             _curGame.Swap (_selectedBlock, neighborBlock);
             
             // play idle anim after block swap
-            if (_selectedBlock.blockType > 0 && _selectedBlock.blockType < BlockType.BT_BLOCK_INVALID) {
+            if (_selectedBlock.blockType > BlockType.BT_EMPTY && _selectedBlock.blockType < BlockType.BT_BLOCK_INVALID) {
                 _selectedBlock.PlayBlockAnimation(BlockAnimation.BA_NORMAL, true);
             }
 
@@ -1134,7 +1134,7 @@ public class Logic : MonoBehaviour {
             _curGame.Swap (_selectedBlock, neighborBlock);
             
             // play idle anim after block swap
-            if (_selectedBlock.blockType > 0 && _selectedBlock.blockType < BlockType.BT_BLOCK_INVALID) {
+            if (_selectedBlock.blockType > BlockType.BT_EMPTY && _selectedBlock.blockType < BlockType.BT_BLOCK_INVALID) {
                 _selectedBlock.PlayBlockAnimation(BlockAnimation.BA_NORMAL, true);
             }
             
@@ -1183,7 +1183,7 @@ public class Logic : MonoBehaviour {
         // Two specials swapped together resolve as a combo. A colour special swapped with anything
         // else clears the partner's colour. Otherwise a normal line search runs from both moved
         // cells.
-        if (block1.specialType > 0 && block2.specialType > 0) {
+        if (block1.specialType > SpecialBlockType.SBT_NORMAL && block2.specialType > SpecialBlockType.SBT_NORMAL) {
             GetSpecialComboList (block1.pos, block2.pos, ref eliminateList, ref specialList);
         } else if (block1.specialType == SpecialBlockType.SBT_COLOR) {
             EliminatePos colorPos = new EliminatePos (block1.pos);

@@ -77,7 +77,7 @@ public class TripleGame
                 block.gameObject.SetActive(false);
                 // Columns start 0.1 s apart and rows 0.05 s apart from the top down. For a 9x9
                 // board the last block starts at 0.8 + 0.4 = 1.2 s, and 1.7 s is returned.
-                startTime = ((float)j - 1f) * 0.1f + ((float)_rowMax - (float)i) * 0.05f;
+                startTime = (j - 1) * 0.1f + (_rowMax - i) * 0.05f;
                 Sequence seq = DOTween.Sequence();
                 seq.SetDelay(startTime).OnComplete(() =>
                 {
@@ -128,7 +128,6 @@ public class TripleGame
         RemoveMoveTips();
         for (int i = 0; i < posList.Count; i++)
         {
-            Vector2 pos = posList[i];
             Block block = GetBlockWithPos(posList[i]);
             if (block == null)
             {
@@ -259,8 +258,8 @@ public class TripleGame
                 // Packs one cell as type * 10000 + specialType * 100 + Health. For example, type
                 // 3, special 2 and health 1 give 30201. Health must stay below 100, and
                 // specialType below 100, or the fields overlap. RecoverBoard decodes this layout.
-                int num = ((int)GetTypeInMatrixWithPos(j, i)) * 10000 + GetBlockWithPos(j, i).Health + (((int)GetBlockWithPos(j, i).specialType) * 100);
-                board.Add(num);
+                int cellCode = ((int)GetTypeInMatrixWithPos(j, i)) * 10000 + GetBlockWithPos(j, i).Health + (((int)GetBlockWithPos(j, i).specialType) * 100);
+                board.Add(cellCode);
             }
         }
         return board;
@@ -280,7 +279,7 @@ public class TripleGame
         float wait = 0f;
         // Two specials swapped together combine. Otherwise a colour block clears every block of
         // the other block's type.
-        if (block1.specialType > 0 && block2.specialType > 0)
+        if (block1.specialType > SpecialBlockType.SBT_NORMAL && block2.specialType > SpecialBlockType.SBT_NORMAL)
         {
             GetSpecialComboList(block1.pos, block2.pos, ref eliminateList, ref specialList);
         }
@@ -408,21 +407,21 @@ public class TripleGame
 
     private void Drop(EliminateList eliminateList)
     {
-        List<int> typeIntList = new List<int>();
+        List<int> columnList = new List<int>();
         // Each affected column drops only once, however many cells in it were cleared.
         foreach (EliminatePos pos in eliminateList.list)
         {
             int x = (int)pos.pos.x;
-            if (typeIntList.Contains(x))
+            if (columnList.Contains(x))
             {
                 continue;
             }
-            typeIntList.Add(x);
+            columnList.Add(x);
         }
         EliminateList dropCheckList = new EliminateList();
         float time = 0f;
         int blockNum = 1;
-        foreach (int x in typeIntList)
+        foreach (int x in columnList)
         {
             float dropTime = StartDrop(x, ref dropCheckList, ref blockNum);
             if (time < dropTime)
@@ -434,12 +433,12 @@ public class TripleGame
         seq.SetDelay(time).OnComplete(() =>
         {
             SpecialBlockList specialList = new SpecialBlockList();
-            EliminateList eliminateList1 = new EliminateList();
-            float waitEli = GetEliminateList(dropCheckList, ref eliminateList1, ref specialList);
-            Eliminate(eliminateList1, specialList);
+            EliminateList nextEliminateList = new EliminateList();
+            float waitEli = GetEliminateList(dropCheckList, ref nextEliminateList, ref specialList);
+            Eliminate(nextEliminateList, specialList);
             // The end of a move is reported only when this step cleared nothing, no block is still
             // animating, and nothing is queued.
-            if (eliminateList1.Count() == 0 && IsAllBlocksStopAction() && _eliminateQueue.Count() == 0)
+            if (nextEliminateList.Count() == 0 && IsAllBlocksStopAction() && _eliminateQueue.Count() == 0)
             {
                 Sequence seq1 = DOTween.Sequence();
                 seq1.SetDelay(waitEli).OnComplete(() =>
@@ -517,12 +516,12 @@ public class TripleGame
                     // Picks from 1..5 and shifts values at or above helpType up by one. This gives
                     // any of 1..6 except helpType; for example, with helpType 3 a roll of 3
                     // becomes 4.
-                    int invalid = Random.Range(1, 6);
-                    if (invalid >= (int)helpType)
+                    int otherType = Random.Range(1, 6);
+                    if (otherType >= (int)helpType)
                     {
-                        invalid++;
+                        otherType++;
                     }
-                    type = (BlockType)invalid;
+                    type = (BlockType)otherType;
                 }
             }
             if (Logic.Instance.GetNewbieGuide().CheckGuideStatus() && Logic.Instance.GetNewbieGuide().CheckGuideType(NewbieType.NT_ONESTEP))
@@ -546,7 +545,7 @@ public class TripleGame
         }
         // Fall time grows with the square root of the distance, plus a stagger per block. For
         // example, blank 4 and 6 moved blocks give sqrt(4 / 64) + 5 * 0.01 = 0.3 s.
-        float dropTime = Mathf.Sqrt((float)blank / _dropAcceleration) + (delay - 1) * _dropInterval;
+        float dropTime = Mathf.Sqrt(blank / _dropAcceleration) + (delay - 1) * _dropInterval;
         return dropTime;
     }
 
@@ -588,18 +587,18 @@ public class TripleGame
             }
             if (isCheck && FindEliminateList(currentPos, ref elim, ref specialBlockList, ref speBlocksList))
             {
-                foreach (EliminatePos pos1 in elim.specialList)
+                foreach (EliminatePos specialPos in elim.specialList)
                 {
-                    Block specialBlock = GetBlockWithPos(pos1.pos);
+                    Block specialBlock = GetBlockWithPos(specialPos.pos);
                     if (specialBlock == null)
                     {
                         continue;
                     }
-                    if (eliminateList.CheckListContains(pos1.pos))
+                    if (eliminateList.CheckListContains(specialPos.pos))
                     {
                         continue;
                     }
-                    GetSpecialEliminateList(pos1, ref eliminateList, ref specialBlockList);
+                    GetSpecialEliminateList(specialPos, ref eliminateList, ref specialBlockList);
                 }
                 eliminateList.Add(elim);
             }
@@ -672,24 +671,24 @@ public class TripleGame
     {
         Block block1 = GetBlockWithPos(first);
         Block block2 = GetBlockWithPos(second);
-        if (block1 == null || block2 == null || block1.specialType == 0 || block2.specialType == 0)
+        if (block1 == null || block2 == null || block1.specialType == SpecialBlockType.SBT_NORMAL || block2.specialType == SpecialBlockType.SBT_NORMAL)
         {
             return;
         }
 
         EliminatePos pos1 = new EliminatePos(first);
         EliminatePos pos2 = new EliminatePos(second);
-        List<Vector2> eliminatePos = new List<Vector2>();
-        EliminateList emptyList = new EliminateList();
+        List<Vector2> ignorePosList = new List<Vector2>();
+        EliminateList checkList = new EliminateList();
         // Two crosses merge into one full row-and-column blast from the first position.
         if (block1.specialType >= SpecialBlockType.SBT_CROSS_H && block1.specialType <= SpecialBlockType.SBT_CROSS_V && block2.specialType >= SpecialBlockType.SBT_CROSS_H && block2.specialType <= SpecialBlockType.SBT_CROSS_V)
         {
-            eliminatePos.Add(pos1.pos);
+            ignorePosList.Add(pos1.pos);
             block1.specialType = SpecialBlockType.SBT_CROSS;
             block2.specialType = SpecialBlockType.SBT_NORMAL;
             SetData(block2, block2.blockID);
-            GetEliminateListByHori(pos1, eliminateList, ref emptyList, eliminatePos);
-            GetEliminateListByVer(pos1, eliminateList, ref emptyList, eliminatePos);
+            GetEliminateListByHori(pos1, eliminateList, ref checkList, ignorePosList);
+            GetEliminateListByVer(pos1, eliminateList, ref checkList, ignorePosList);
             eliminateList.Add(block1);
         }
         else if ((block1.specialType == SpecialBlockType.SBT_BOOM_FIRST_3 && (block2.specialType == SpecialBlockType.SBT_CROSS_V || block2.specialType == SpecialBlockType.SBT_CROSS_H)) ||
@@ -699,7 +698,7 @@ public class TripleGame
             for (int i = 0; i < 3; i++)
             {
                 Block block = GetBlockWithPos(first.x, first.y + i - 1);
-                if (block != null && !eliminatePos.Contains(block.pos) && block != block1)
+                if (block != null && !ignorePosList.Contains(block.pos) && block != block1)
                 {
                     verList.Add(block);
                 }
@@ -708,21 +707,21 @@ public class TripleGame
             for (int i = 0; i < 3; i++)
             {
                 Block block = GetBlockWithPos(first.x + i - 1, first.y);
-                if (block != null && !eliminatePos.Contains(block.pos) && block != block1)
+                if (block != null && !ignorePosList.Contains(block.pos) && block != block1)
                 {
                     horList.Add(block);
                 }
             }
             for (int i = 0; i < verList.Count(); i++)
             {
-                GetEliminateListByHori(verList.list[i], eliminateList, ref emptyList, eliminatePos);
+                GetEliminateListByHori(verList.list[i], eliminateList, ref checkList, ignorePosList);
             }
             for (int i = 0; i < horList.Count(); i++)
             {
-                GetEliminateListByVer(horList.list[i], eliminateList, ref emptyList, eliminatePos);
+                GetEliminateListByVer(horList.list[i], eliminateList, ref checkList, ignorePosList);
             }
-            GetEliminateListByHori(pos1, eliminateList, ref emptyList, eliminatePos);
-            GetEliminateListByVer(pos1, eliminateList, ref emptyList, eliminatePos);
+            GetEliminateListByHori(pos1, eliminateList, ref checkList, ignorePosList);
+            GetEliminateListByVer(pos1, eliminateList, ref checkList, ignorePosList);
             // Cross with boom sweeps three rows and three columns centred on the first position.
             block1.specialType = SpecialBlockType.SBT_CROSS_T;
             SetData(block1, block1.blockID);
@@ -733,11 +732,11 @@ public class TripleGame
         }
         else if (block1.specialType == SpecialBlockType.SBT_BOOM_FIRST_3 && block2.specialType == SpecialBlockType.SBT_BOOM_FIRST_3)
         {
-            eliminatePos.Add(first);
-            eliminatePos.Add(second);
+            ignorePosList.Add(first);
+            ignorePosList.Add(second);
             // Two booms each blast 5x5 and respawn as second-stage 5x5 booms.
-            GetEliminateListByBoom(pos1, eliminateList, ref emptyList, ref specialList, SpecialBlockType.SBT_BOOM_FIRST_5, eliminatePos);
-            GetEliminateListByBoom(pos2, eliminateList, ref emptyList, ref specialList, SpecialBlockType.SBT_BOOM_FIRST_5, eliminatePos);
+            GetEliminateListByBoom(pos1, eliminateList, ref checkList, ref specialList, SpecialBlockType.SBT_BOOM_FIRST_5, ignorePosList);
+            GetEliminateListByBoom(pos2, eliminateList, ref checkList, ref specialList, SpecialBlockType.SBT_BOOM_FIRST_5, ignorePosList);
             block1.specialType = SpecialBlockType.SBT_BOOM_FIRST_5;
             SetData(block1, block1.blockID);
             block2.specialType = SpecialBlockType.SBT_BOOM_FIRST_5;
@@ -754,14 +753,14 @@ public class TripleGame
             if (block1.blockType != BlockType.BT_BLOCK_COLOR)
             {
                 eliminateList.Add(block2);
-                GetColorEliminateWithBoom(second, block1, ref emptyList, ref specialList);
+                GetColorEliminateWithBoom(second, block1, ref checkList, ref specialList);
                 block2.specialType = SpecialBlockType.SBT_NORMAL;
                 SetData(block2, block2.blockID);
             }
             else
             {
                 eliminateList.Add(block1);
-                GetColorEliminateWithBoom(first, block2, ref emptyList, ref specialList);
+                GetColorEliminateWithBoom(first, block2, ref checkList, ref specialList);
                 block1.specialType = SpecialBlockType.SBT_NORMAL;
                 SetData(block1, block1.blockID);
             }
@@ -794,22 +793,22 @@ public class TripleGame
             // whole board clears outward from the first.
             block2.blockType = BlockType.BT_EMPTY;
             SetData(block2, block2.blockID);
-            GetEliminateListByAll(first, ref eliminateList, eliminatePos);
+            GetEliminateListByAll(first, ref eliminateList, ignorePosList);
             block1.specialType = SpecialBlockType.SBT_NORMAL;
             SetData(block1, block1.blockID);
             Logic.Instance.StartMissile();
         }
-        eliminateList.Add(emptyList);
+        eliminateList.Add(checkList);
 
         // Specials caught in a combo blast fire their own effects in turn.
-        foreach (EliminatePos item in emptyList.specialList)
+        foreach (EliminatePos item in checkList.specialList)
         {
             Block block = GetBlockWithPos(item.pos);
             if (block == null)
             {
                 continue;
             }
-            if (block.specialType > 0)
+            if (block.specialType > SpecialBlockType.SBT_NORMAL)
             {
                 GetSpecialEliminateList(item, ref eliminateList, ref specialList);
             }
@@ -850,12 +849,12 @@ public class TripleGame
         // each chain from revisiting itself.
         foreach (EliminatePos pos in checkList.specialList)
         {
-            Block block1 = GetBlockWithPos(pos.pos);
-            if (block1 == null)
+            Block hitBlock = GetBlockWithPos(pos.pos);
+            if (hitBlock == null)
             {
                 continue;
             }
-            if (block1.specialType > 0)
+            if (hitBlock.specialType > SpecialBlockType.SBT_NORMAL)
             {
                 GetSpecialEliminateList(pos, ref eliminateList, ref specialList);
             }
@@ -971,9 +970,9 @@ public class TripleGame
                     {
                         // The maximum is exclusive, so + 1 lets both SBT_CROSS_H and SBT_CROSS_V
                         // be chosen.
-                        SpecialBlockType boomType = (SpecialBlockType)Random.Range((int)SpecialBlockType.SBT_CROSS_H, (int)SpecialBlockType.SBT_CROSS_V + 1);
-                        currentBlock.specialType = boomType;
-                        currentBlock.SetSpecialBlockEffect(boomType, 0.6f, true);
+                        SpecialBlockType crossType = (SpecialBlockType)Random.Range((int)SpecialBlockType.SBT_CROSS_H, (int)SpecialBlockType.SBT_CROSS_V + 1);
+                        currentBlock.specialType = crossType;
+                        currentBlock.SetSpecialBlockEffect(crossType, 0.6f, true);
                     }
                     SetData(currentBlock, currentBlock.blockID);
                     // Converted blocks go to the eliminate queue, fired 0.1 s apart starting 2 s
@@ -1225,10 +1224,10 @@ public class TripleGame
     private bool IsAllBlocksStopAction()
     {
         // An empty sheet slot also counts as still busy.
-        foreach (var block in _blocksSheet)
+        foreach (var pair in _blocksSheet)
         {
-            Block b = block.Value;
-            if (b == null || b.IsDoingAction())
+            Block block = pair.Value;
+            if (block == null || block.IsDoingAction())
             {
                 return false;
             }
@@ -1299,8 +1298,7 @@ public class TripleGame
     {
         GameObject go = CreateBlockPrefab(blockType, pos, parent);
         Block block = go.AddComponent<Block>();
-        int id = CalculateBlockID(pos);
-        block.blockID = id;
+        block.blockID = CalculateBlockID(pos);
         block.blockType = blockType;
         block.specialType = specialType;
         block.SetSpecialBlockEffect(specialType, 0f, false);
@@ -1426,7 +1424,7 @@ public class TripleGame
         BlockType selfType = GetTypeInMatrixWithPos(pos);
         // Types above BT_BLOCK_BOOM cannot be moved, so they are never reported as a possible
         // move.
-        if ((int)selfType > (int)BlockType.BT_BLOCK_BOOM)
+        if (selfType > BlockType.BT_BLOCK_BOOM)
         {
             return false;
         }
@@ -1757,12 +1755,12 @@ public class TripleGame
         else if (!specialList.CheckListContains(pos) && leftList.Count() + rightList.Count() > 1 && upList.Count() + downList.Count() > 1)
         {
             specialList.Add(pos, block.blockType, SpecialBlockType.SBT_BOOM_FIRST_3);
-            List<Vector2> leftRightList = new List<Vector2>();
-            leftRightList.AddRange(leftList.GetAllPosByList());
-            leftRightList.AddRange(rightList.GetAllPosByList());
-            leftRightList.AddRange(upList.GetAllPosByList());
-            leftRightList.AddRange(downList.GetAllPosByList());
-            SpecialBlockWithBlocks speBlocks = new SpecialBlockWithBlocks(pos, block.blockType, SpecialBlockType.SBT_BOOM_FIRST_3, leftRightList);
+            List<Vector2> boomList = new List<Vector2>();
+            boomList.AddRange(leftList.GetAllPosByList());
+            boomList.AddRange(rightList.GetAllPosByList());
+            boomList.AddRange(upList.GetAllPosByList());
+            boomList.AddRange(downList.GetAllPosByList());
+            SpecialBlockWithBlocks speBlocks = new SpecialBlockWithBlocks(pos, block.blockType, SpecialBlockType.SBT_BOOM_FIRST_3, boomList);
             speList.Add(speBlocks);
         }
         else if (!specialList.CheckListContains(pos) && leftList.Count() + rightList.Count() > 2)
@@ -2046,7 +2044,7 @@ public class TripleGame
             }
             // A special block is recorded both in list and in specialList, so callers can chain
             // its effect after collecting it.
-            if (block.specialType > 0 && !CheckSpecialContains(block.pos))
+            if (block.specialType > SpecialBlockType.SBT_NORMAL && !CheckSpecialContains(block.pos))
             {
                 EliminatePos pos = new EliminatePos(block.pos, delay, type, crossDelay);
                 specialList.Add(pos);
