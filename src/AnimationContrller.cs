@@ -48,7 +48,7 @@ public class AnimationContrller : MonoBehaviour {
 		float z = float.Parse(posValue[2]);
 		int id = int.Parse(info[2]);
 		EffectObject eb = new EffectObject();
-		eb.gameObject = GameObject.Instantiate(LuaHelper.GetResManager().LoadPrefabSync(path, fileName)) as GameObject;
+		eb.gameObject = GameObject.Instantiate(LuaHelper.GetResManager().LoadPrefabSync(path, fileName));
 		// Saved because SetParent keeps the world pose and changes the local rotation; it is put
 		// back after parenting.
 		Quaternion rotation = eb.gameObject.transform.localRotation;
@@ -127,7 +127,7 @@ public class AnimationContrller : MonoBehaviour {
 		float z = float.Parse(posValue[2]);
 		int id = int.Parse(info[2]);
 		EffectObject eb = new EffectObject();
-		eb.gameObject = GameObject.Instantiate(LuaHelper.GetResManager().LoadPrefabSync(path, fileName)) as GameObject;
+		eb.gameObject = GameObject.Instantiate(LuaHelper.GetResManager().LoadPrefabSync(path, fileName));
 		Quaternion rotation = eb.gameObject.transform.localRotation;
 	
 		Transform childTrans = this.transform.Find(info[3]);

@@ -36,7 +36,7 @@ public class BoomBullet
     public void AddBoom()
     {
         // Loads the prefab from a Resources path, so the prefab must stay under that folder name.
-        GameObject feidan = (GameObject)GameObject.Instantiate(Resources.Load("prefabs/feidan/feidan")) as GameObject;
+        GameObject feidan = (GameObject)GameObject.Instantiate(Resources.Load("prefabs/feidan/feidan"));
         //设置飞弹的位置
         feidan.transform.position = new Vector3(-6.06f, 0.4f, 5.8f);
         //飞弹出现

@@ -126,11 +126,11 @@ public class LaunchController : MonoBehaviour
         this.progMsg.gameObject.SetActive(true);
         // For example, curr_val 37 of _max_val 100 shows "37%". With a 500-wide progMax, the bar
         // is 500*37/100*0.99 = 183.15 wide, so even 100% stays 1% short of full width.
-        float v = ((float)curr_val / (float)this._max_val) * 100;
-        int z = (int)v;
+        float percent = ((float)curr_val / (float)this._max_val) * 100;
+        int wholePercent = (int)percent;
 
-        this.progMsg.text = string.Format("{0}% {1}", z, getShowDes());
-        this.progCurr.sizeDelta = new Vector2((float)this.progMax.sizeDelta.x * curr_val / this._max_val * 0.99f, this.progCurr.sizeDelta.y);
+        this.progMsg.text = string.Format("{0}% {1}", wholePercent, getShowDes());
+        this.progCurr.sizeDelta = new Vector2(this.progMax.sizeDelta.x * curr_val / this._max_val * 0.99f, this.progCurr.sizeDelta.y);
     }
 
     public void StopProgessSequence()
@@ -214,8 +214,8 @@ public class LaunchController : MonoBehaviour
     }
 
 	//更新
-    public string getUpdateDes(string m, string n)
+    public string getUpdateDes(string fromVersion, string toVersion)
     {
-        return string.Format("更新内容 从 {0} 到 {1} ...", m, n);
+        return string.Format("更新内容 从 {0} 到 {1} ...", fromVersion, toVersion);
     }
 }

@@ -39,12 +39,12 @@ public class LuaFramework_GameManagerWrap
 			// arguments.
 			LuaInterface.ToLua.CheckArgsCount(L, 4);
 			LuaFramework.GameManager gameManager = (LuaFramework.GameManager)LuaInterface.ToLua.CheckObject(L, 1, typeof(LuaFramework.GameManager));
-			string name = LuaInterface.ToLua.CheckString(L, 2);
+			string eventId = LuaInterface.ToLua.CheckString(L, 2);
 			// Lua numbers are doubles, and the cast drops the fraction: 3.9 arrives as 3 and -3.9
 			// as -3.
-			int netId = (int)LuaInterface.LuaDLL.luaL_checknumber(L, 3);
-			string payload = LuaInterface.ToLua.CheckString(L, 4);
-			gameManager.AddEvent(name, netId, payload);
+			int step = (int)LuaInterface.LuaDLL.luaL_checknumber(L, 3);
+			string des = LuaInterface.ToLua.CheckString(L, 4);
+			gameManager.AddEvent(eventId, step, des);
 			// The return value is the number of results pushed. Zero means the script gets nothing
 			// back.
 			result = 0;
@@ -207,11 +207,11 @@ public class LuaFramework_GameManagerWrap
 		{
 			LuaInterface.ToLua.CheckArgsCount(L, 4);
 			LuaFramework.GameManager gameManager = (LuaFramework.GameManager)LuaInterface.ToLua.CheckObject(L, 1, typeof(LuaFramework.GameManager));
-			string fileName = LuaInterface.ToLua.CheckString(L, 2);
-			string filePath = LuaInterface.ToLua.CheckString(L, 3);
-			byte[] stream = LuaInterface.ToLua.CheckByteBuffer(L, 4);
+			string zipPath = LuaInterface.ToLua.CheckString(L, 2);
+			string dstPath = LuaInterface.ToLua.CheckString(L, 3);
+			byte[] zipBytes = LuaInterface.ToLua.CheckByteBuffer(L, 4);
 			// Nothing here calls MoveNext. Lua receives the enumerator and has to step it itself.
-			System.Collections.IEnumerator o = gameManager.UnzipWithPath(fileName, filePath, stream);
+			System.Collections.IEnumerator o = gameManager.UnzipWithPath(zipPath, dstPath, zipBytes);
 			LuaInterface.ToLua.Push(L, o);
 			result = 1;
 		}

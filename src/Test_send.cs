@@ -80,9 +80,9 @@ public class Test_send : MonoBehaviour
 		// The loop stops at Count - 2, so the final segment is neither summed nor turn-checked.
 		for (int i = 0; i < gestureDetector.Count - 2; i++) {  
 			Vector2 tDelta = gestureDetector [i + 1] - gestureDetector [i];  
-			float tAngle = tDelta.magnitude;  
+			float tLength = tDelta.magnitude;  
 			gestureSum += tDelta;
-			gestureLength += tAngle;
+			gestureLength += tLength;
 			float tDif = Vector2.Dot (tDelta, prevDelta);
 			if (tDif < angleThreshold) {
 				gestureDetector.Clear ();  

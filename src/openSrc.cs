@@ -39,8 +39,8 @@ public class openSrc : MonoBehaviour {
         // This wait outlasts the 1.3s shrink, so Lua takes over only after it ends.
         s.AppendInterval(1.8f);
         s.AppendCallback(() => {
-            LuaFramework.LuaManager luaMgrs = AppFacade.Instance.GetManager<LuaFramework.LuaManager>("LuaManager");
-            LuaInterface.LuaTable pkg_AniToGame = luaMgrs.CallFunction("require", "ui.playerInfoUi")[0] as LuaInterface.LuaTable;
+            LuaFramework.LuaManager luaMgr = AppFacade.Instance.GetManager<LuaFramework.LuaManager>("LuaManager");
+            LuaInterface.LuaTable pkg_AniToGame = luaMgr.CallFunction("require", "ui.playerInfoUi")[0] as LuaInterface.LuaTable;
             LuaInterface.LuaFunction desc_func_AniToGame = pkg_AniToGame["AniToGame"] as LuaInterface.LuaFunction;
             desc_func_AniToGame.Call();
         });

@@ -308,7 +308,7 @@ namespace LuaFramework {
             {
                 NewVersionJsonParse jsonParse = NewVersionJsonParse.CreateFromJSON(www.text);
                 GameObject canvas = GameObject.Find("LoadCanvas");
-                GameObject obj = (GameObject)Instantiate(Resources.Load("prefabs/ui/Update")) as GameObject;
+                GameObject obj = (GameObject)Instantiate(Resources.Load("prefabs/ui/Update"));
                 obj.transform.SetParent(canvas.transform);
                 obj.transform.localPosition = new Vector3(0, 0, 0);
                 obj.transform.localScale = new Vector3(1, 1, 1);
@@ -391,9 +391,9 @@ namespace LuaFramework {
             if (File.Exists(patchFile)) {
                 File.Delete(patchFile);
             }
-            FileStream pathWriter = File.Create(patchFile);
-            pathWriter.Write(www.bytes, 0, www.bytes.Length);
-            pathWriter.Close();
+            FileStream patchWriter = File.Create(patchFile);
+            patchWriter.Write(www.bytes, 0, www.bytes.Length);
+            patchWriter.Close();
 
             launcher.LogDetail ("解压补丁资源 ...", true);
             yield return new WaitForEndOfFrame();

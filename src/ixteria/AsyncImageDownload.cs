@@ -135,8 +135,7 @@ namespace ixteria
         /// <param name="isFromParent">If set to <c>true</c> is from parent.</param>
         private CircleImage GetIcon(string name, bool isFromParent)
         {
-            // This local shadows the component's gameObject property inside this method.
-            Transform gameObject = null;
+            Transform target = null;
             if (isFromParent)
             {
                 // With isFromParent, the name is resolved scene-wide by GameObject.Find, which
@@ -146,22 +145,22 @@ namespace ixteria
                 {
                     return null;
                 }
-                gameObject = GameObject.Find(name).transform;
+                target = GameObject.Find(name).transform;
             }
             else
             {
-                gameObject = listParent.transform.FindChild(name);
+                target = listParent.transform.FindChild(name);
             }
             CircleImage icon = null;
-            if (gameObject != null)
+            if (target != null)
             {
                 if (isFromParent)
                 {
-                    icon = gameObject.GetComponent<CircleImage>();
+                    icon = target.GetComponent<CircleImage>();
                 }
                 else
                 {
-                    icon = gameObject.FindChild("icon_url").GetComponent<CircleImage>();
+                    icon = target.FindChild("icon_url").GetComponent<CircleImage>();
                 }
             }
             return icon;

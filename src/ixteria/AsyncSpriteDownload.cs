@@ -174,12 +174,12 @@ namespace ixteria
         /// </summary>
         public void dealSpriteScale(string name, float w, float h)
         {
-            GameObject sprite = GameObject.Find(name);
-            if (sprite != null)
+            GameObject target = GameObject.Find(name);
+            if (target != null)
             {
                 float bw = 88 / w;
                 float bh = 88 / h;
-                sprite.transform.localScale = new Vector3(bw, bh, 1);
+                target.transform.localScale = new Vector3(bw, bh, 1);
             }
         }
         #endregion
